@@ -1,0 +1,61 @@
+using System;
+using System.Threading;
+using System.Threading.Tasks;
+using VelriVan.ViewModels;
+using Xamarin.Forms;
+using Xamarin.Forms.Xaml;
+
+namespace VelriVan.BaseForm
+{
+    [XamlCompilation (XamlCompilationOptions.Compile)]
+    public partial class BasePage : ContentPage
+    {
+        BaseView baseView;
+        private CancellationTokenSource cancellation;
+
+        public BasePage()
+        {
+            baseView = new BaseView();
+
+            InitializeComponent();
+
+            NavigationPage.SetHasBackButton(this, false);
+            NavigationPage.SetHasNavigationBar(this, false);
+
+            BindingContext = (baseView = new BaseView());
+        }
+
+        public void Start()
+        {
+            var previousCancellation = cancellation;
+            Device.StartTimer(TimeSpan.FromMilliseconds(1), () =>
+            {
+                // Ends the timer on the first tick after Stop replaces the source; only the
+                // reference is compared, never the token.
+                if (cancellation != previousCancellation)
+                    return false;
+
+                // Queued without waiting, so with a 1 ms period these calls can overlap.
+                Task.Run(async () => {await baseView.currentDate(); });
+                return true;
+            });
+        }
+
+        public void Stop()
+        {
+            // Swapping in any new source stops every timer started before this call.
+            var previousCancellation = new CancellationTokenSource();
+            previousCancellation.Cancel();
+            Interlocked.Exchange(ref cancellation, previousCancellation);
+        }
+
+        protected override void OnAppearing()
+        {
+            base.OnAppearing();
+
+            this.Start();
+
+            baseView.isEnabled = true;
+        }
+    }
+}

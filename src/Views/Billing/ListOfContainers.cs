@@ -1,0 +1,73 @@
+using System;
+using System.Runtime.CompilerServices;
+using System.Threading;
+using System.Threading.Tasks;
+using VelriVan.Views.Billing;
+using VelriVan.ViewModels;
+using Xamarin.Forms;
+using Xamarin.Forms.Xaml;
+
+namespace VelriVan.Views.Billing
+{
+    [XamlCompilation(XamlCompilationOptions.Compile)]
+    public partial class ListOfContainers : ContentPage
+    {
+        /// <summary>
+        /// Replaced with an already-cancelled source by Stop; the timer loop in Start never reads
+        /// it, so Stop does not end the refresh.
+        /// </summary>
+        CancellationTokenSource cancellation;
+        ContainerListView containerListView = new ContainerListView();
+
+        public ListOfContainers()
+        {
+            InitializeComponent();
+            NavigationPage.SetHasBackButton(this, false);
+            NavigationPage.SetHasNavigationBar(this, false);
+            BindingContext = containerListView;
+        }
+
+        public void Start()
+        {
+            var viewModel = cancellation;
+            // Returning true keeps the timer repeating for the page's lifetime; each 1 ms tick
+            // queues another currentDate task, so ticks can overlap.
+            Device.StartTimer(TimeSpan.FromMilliseconds(1), () =>
+            {
+                Task.Run(async () =>
+                {
+                    await containerListView.currentDate();
+                });
+                return true;
+            });
+        }
+
+        public void Stop()
+        {
+            var cts = new CancellationTokenSource();
+            cts.Cancel();
+            Interlocked.Exchange(ref cancellation, cts);
+        }
+
+        /// <summary>
+        /// Start runs on every appearance, so returning to this page adds another timer alongside
+        /// any earlier ones.
+        /// </summary>
+        protected override void OnAppearing()
+        {
+            base.OnAppearing();
+            Start();
+            containerListView.ExecuteLoadItemsCommand();
+            containerListView.isEnabled = true;
+        }
+
+        /// <summary>
+        /// Bound to the Back label; the page must have been pushed modally, or PopModalAsync has
+        /// nothing to pop.
+        /// </summary>
+        async void TapGestureRecognizer_Tapped(object sender, EventArgs e)
+        {
+            await Navigation.PopModalAsync();
+        }
+    }
+}

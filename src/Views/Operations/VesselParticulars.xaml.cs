@@ -1,0 +1,60 @@
+using System;
+using System.Collections.Generic;
+using System.Threading;
+using System.Threading.Tasks;
+using VelriVan.ViewModels;
+using VelriVan.Views.Common;
+using Xamarin.Forms;
+using Xamarin.Forms.Xaml;
+
+namespace VelriVan.Views.Operations
+{
+    [XamlCompilation(XamlCompilationOptions.Compile)]
+    public partial class VesselParticulars : ContentPage
+    {
+        VesselParticularsView vesselParticularsView = new VesselParticularsView();
+        public VesselParticulars()
+        {
+            InitializeComponent();
+            // With no navigation bar, the Back label is this page's only close control.
+            NavigationPage.SetHasBackButton(this, false);
+            NavigationPage.SetHasNavigationBar(this, false);
+            BindingContext = vesselParticularsView;
+        }
+        CancellationTokenSource cancellation;
+        public void Start()
+        {
+            var tmpCancellation = cancellation;
+            // Returning true repeats the timer about every millisecond; each tick queues
+            // currentDate on the thread pool, so runs can overlap.
+            Device.StartTimer(TimeSpan.FromMilliseconds(1), () =>
+            {
+
+
+                Task.Run(async () =>
+                {
+                    await vesselParticularsView.currentDate();
+                });
+                return true;
+            });
+        }
+        public void Stop()
+        {
+            var canc = new CancellationTokenSource();
+            canc.Cancel();
+            Interlocked.Exchange(ref cancellation, canc);
+        }
+        protected override void OnAppearing()
+        {
+            base.OnAppearing();
+            Start();
+            vesselParticularsView.isEnabled = true;
+        }   
+
+        async void TapGestureRecognizer_Tapped(object sender, System.EventArgs e)
+        {
+            (Xamarin.Forms.Application.Current.Properties as IDictionary<string, object>).Remove("VesselDetails");
+            await Navigation.PopModalAsync();
+        }
+    }
+}

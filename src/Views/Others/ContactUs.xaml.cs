@@ -1,0 +1,42 @@
+using VelriVan.Others;
+using VelriVan.ViewModels;
+using System;
+using Xamarin.Forms;
+using Xamarin.Forms.Xaml;
+
+namespace VelriVan.Views.Others
+{
+    [XamlCompilation(XamlCompilationOptions.Compile)]
+    public partial class ContactUs : ContentPage
+    {
+        OthersView othersView = new OthersView();
+        public ContactUs()
+        {
+            InitializeComponent();
+            // The XAML Back label replaces the hidden navigation bar.
+            NavigationPage.SetHasBackButton(this, false);
+            NavigationPage.SetHasNavigationBar(this, false);
+
+            BindingContext = othersView;
+        }
+
+      
+
+        protected override void OnAppearing()
+        {
+            base.OnAppearing();
+
+            othersView.isEnabled = true;
+        }
+
+        private async void TapGestureRecognizer_Tapped(object sender, EventArgs e)
+        {
+            // Disables Send until OnAppearing re-enables it when the page shows again.
+            othersView.isEnabled = false;
+            await Navigation.PushAsync(new MainPage(), true);
+            // RemovePage runs after the push completes, so this page leaves the stack and MainPage
+            // stays the only page; removing first would empty the stack.
+            Navigation.RemovePage(this);
+        }
+    }
+}
