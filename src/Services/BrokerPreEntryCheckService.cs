@@ -52,7 +52,7 @@ namespace VelriVan.Services
             // empty list.
             httpClient.MaxResponseContentBufferSize = 2000000;
 
-            string RestUrl = "https://mobileport.example/MobilePortServices/Services/BrokerPreEntryCheckService.svc/GetBoomGates";
+            string RestUrl = App.MobilePortHost + "/MobilePortServices/Services/BrokerPreEntryCheckService.svc/GetBoomGates";
             List<ContainerRecord> containerRecords = new List<ContainerRecord>();
 
             try
@@ -96,7 +96,7 @@ namespace VelriVan.Services
             httpClient = new HttpClient();
             httpClient.MaxResponseContentBufferSize = 2000000;
 
-            string RestUrl = "https://mobileport.example/MobilePortServices/Services/BrokerPreEntryCheckService.svc/OverrideBoomGate";
+            string RestUrl = App.MobilePortHost + "/MobilePortServices/Services/BrokerPreEntryCheckService.svc/OverrideBoomGate";
             ContainerRecord containerRecord = new ContainerRecord();
 
             try
@@ -143,7 +143,7 @@ namespace VelriVan.Services
             httpClient = new HttpClient();
             httpClient.MaxResponseContentBufferSize = 2000000;
 
-            string RestUrl = "https://mobileport.example/MobilePortServices/Services/BrokerPreEntryCheckService.svc/GetBrokerPreEntryCheck";
+            string RestUrl = App.MobilePortHost + "/MobilePortServices/Services/BrokerPreEntryCheckService.svc/GetBrokerPreEntryCheck";
             ContainerRecord containerRecord = new ContainerRecord();
 
             try

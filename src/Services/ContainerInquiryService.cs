@@ -36,7 +36,7 @@ namespace VelriVan.Services
             httpClient = new HttpClient();
             httpClient.MaxResponseContentBufferSize = 2000000;
 
-            string RestUrl = "https://mobileport.example/MobilePortServices/Services/ContainerInquiryService.svc/GetContainerRecords";
+            string RestUrl = App.MobilePortHost + "/MobilePortServices/Services/ContainerInquiryService.svc/GetContainerRecords";
             List<ContainerRecord> containerRecords = new List<ContainerRecord>();
 
             try

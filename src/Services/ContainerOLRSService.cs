@@ -35,7 +35,7 @@ namespace VelriVan.Services
             httpClient = new HttpClient();
             httpClient.MaxResponseContentBufferSize = 2000000;
 
-            string RestUrl = "https://mobileport.example/MobilePortServices/Services/OLRSService.svc/GetOLRS";
+            string RestUrl = App.MobilePortHost + "/MobilePortServices/Services/OLRSService.svc/GetOLRS";
             List<ContainerOLRS> containerOLRS = new List<ContainerOLRS>();
 
             try

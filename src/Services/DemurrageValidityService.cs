@@ -41,7 +41,7 @@ namespace VelriVan.Services
             httpClient = new HttpClient();
             httpClient.MaxResponseContentBufferSize = 2000000;
 
-            string RestUrl = "https://mobileport.example/MobilePortServices/Services/DemurrageValidityService.svc/GetSLEIR";
+            string RestUrl = App.MobilePortHost + "/MobilePortServices/Services/DemurrageValidityService.svc/GetSLEIR";
             List<ContainerRecord> containerRecords = new List<ContainerRecord>();
 
             try
@@ -86,7 +86,7 @@ namespace VelriVan.Services
             httpClient = new HttpClient();
             httpClient.MaxResponseContentBufferSize = 2000000;
 
-            string RestUrl = "https://mobileport.example/MobilePortServices/Services/DemurrageValidityService.svc/UpdateSLEIR";
+            string RestUrl = App.MobilePortHost + "/MobilePortServices/Services/DemurrageValidityService.svc/UpdateSLEIR";
             List<ContainerRecord> containerRecords = new List<ContainerRecord>();
 
             try

@@ -35,7 +35,7 @@ namespace VelriVan.Services
             httpClient = new HttpClient();
             httpClient.MaxResponseContentBufferSize = 2000000;
 
-            string RestUrl = "https://mobileport.example/MobilePortServices/Services/EmptyQuotaService.svc/GetEmptyQuotas";
+            string RestUrl = App.MobilePortHost + "/MobilePortServices/Services/EmptyQuotaService.svc/GetEmptyQuotas";
             List<EmptyQuota> emptyQuotas = new List<EmptyQuota>();
 
             try

@@ -60,7 +60,7 @@ namespace VelriVan.Services
             // Caps a buffered reply at 2,000,000 bytes (1000000 * 2). A larger reply makes the
             // read throw, and the catch then returns the empty default.
             httpClient.MaxResponseContentBufferSize = 1000000 * 2;
-            string RestUrl = "https://www.port-billing.example/MobilePortServices/Services/InvoiceNumberService.svc/GetInvoiceNumber";
+            string RestUrl = App.BillingHost + "/MobilePortServices/Services/InvoiceNumberService.svc/GetInvoiceNumber";
 
             // Starts as an empty list, so a failed status or an exception yields zero invoice
             // numbers rather than null.
@@ -113,7 +113,7 @@ namespace VelriVan.Services
         {
             httpClient = new HttpClient();
             httpClient.MaxResponseContentBufferSize = 1000000 * 2;
-            string RestUrl = "https://www.port-billing.example/MobilePortServices/Services/InvoiceNumberService.svc/GetInvoiceDetails";
+            string RestUrl = App.BillingHost + "/MobilePortServices/Services/InvoiceNumberService.svc/GetInvoiceDetails";
 
             var invoiceHeaders = new List<InvoiceHeader>();
             // The default header is returned when the status is not a success, or when indexing
@@ -162,7 +162,7 @@ namespace VelriVan.Services
         {
             httpClient = new HttpClient();
             httpClient.MaxResponseContentBufferSize = 1000000 * 2;
-            string RestUrl = "https://www.port-billing.example/MobilePortServices/Services/InvoiceNumberService.svc/CreateArrastreProforma";
+            string RestUrl = App.BillingHost + "/MobilePortServices/Services/InvoiceNumberService.svc/CreateArrastreProforma";
 
             // The proforma loads follow the same pattern: a fresh default object stands in when
             // the request fails.
@@ -207,7 +207,7 @@ namespace VelriVan.Services
         {
             httpClient = new HttpClient();
             httpClient.MaxResponseContentBufferSize = 1000000 * 2;
-            string RestUrl = "https://www.port-billing.example/MobilePortServices/Services/InvoiceNumberService.svc/CreateStorageProforma";
+            string RestUrl = App.BillingHost + "/MobilePortServices/Services/InvoiceNumberService.svc/CreateStorageProforma";
 
             var storage = new Storage();
 
@@ -249,7 +249,7 @@ namespace VelriVan.Services
         {
             httpClient = new HttpClient();
             httpClient.MaxResponseContentBufferSize = 1000000 * 2;
-            string RestUrl = "https://www.port-billing.example/MobilePortServices/Services/InvoiceNumberService.svc/CreateReeferProforma";
+            string RestUrl = App.BillingHost + "/MobilePortServices/Services/InvoiceNumberService.svc/CreateReeferProforma";
 
             var reefer = new Reefer();
 

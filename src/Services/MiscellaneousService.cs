@@ -46,7 +46,7 @@ namespace VelriVan.Services
             httpClient = new HttpClient();
             // Replies over 2,000,000 bytes fail the read, and the catch returns the default.
             httpClient.MaxResponseContentBufferSize = 1000000 * 2;
-            string RestUrl = "https://www.port-billing.example/MobilePortServices/Services/MiscellaneousService.svc/ValidateLogIn";
+            string RestUrl = App.BillingHost + "/MobilePortServices/Services/MiscellaneousService.svc/ValidateLogIn";
 
             // A blank user is returned on any failure. Callers must judge a login by the user's
             // contents, since there is no exception to catch.
@@ -93,7 +93,7 @@ namespace VelriVan.Services
         {
             httpClient = new HttpClient();
             httpClient.MaxResponseContentBufferSize = 1000000 * 2;
-            string RestUrl = "https://www.port-billing.example/MobilePortServices/Services/MiscellaneousService.svc/SendMail";
+            string RestUrl = App.BillingHost + "/MobilePortServices/Services/MiscellaneousService.svc/SendMail";
 
             // A new, empty EmailResult is what callers see when the send fails or the status is
             // not a success.
@@ -139,7 +139,7 @@ namespace VelriVan.Services
         {
             httpClient = new HttpClient();
             httpClient.MaxResponseContentBufferSize = 1000000 * 2;
-            string RestUrl = "https://www.port-billing.example/MobilePortServices/Services/MiscellaneousService.svc/SendPassword";
+            string RestUrl = App.BillingHost + "/MobilePortServices/Services/MiscellaneousService.svc/SendPassword";
 
             // As with SendMail, a failure returns this default EmailResult instead of throwing.
             var emailResult = new EmailResult();

@@ -10,18 +10,18 @@ namespace VelriVan.ViewModels
     /// </summary>
     public class AboutUsView : BaseView
     {
-        public ObservableCollection<RenreMex> renreMexs { get; set; }
+        public ObservableCollection<PRIRETIAMenu> renreMexs { get; set; }
 
         public AboutUsView()
         {
             // Each entry becomes one paragraph in the list, and order here is display order. Only
-            // menuDescription is set, so bindings to other RenreMex members show their defaults.
-            renreMexs = new ObservableCollection<RenreMex>()
+            // menuDescription is set, so bindings to other PRIRETIAMenu members show their defaults.
+            renreMexs = new ObservableCollection<PRIRETIAMenu>()
             {
-                new RenreMex { menuDescription = "Bayside Terminals Inc. (BTI) is a stock exchange-listed port operator, developer and investor." },
-                new RenreMex { menuDescription = "We operate the North Harbor, the Port of Eastbay, Eastbay Container Terminal and off-dock yards in Riverside and Hillcrest." },
-                new RenreMex { menuDescription = "Collectively, these vital trade and transport gateways provide comprehensive ports and logistics services for containerized cargoes, bulk and break-bulk cargoes, project and rolling shipment and passengers -- unmatched service offerings in the regional supply-chain." },
-                new RenreMex { menuDescription = "Built on three decades of proven track-record and backed by the global leadership of industry giant DP World, our strategic foreign shareholder, BTI takes pride in providing reliable and competitive marine terminal services that support industries and connect economies." },
+                new PRIRETIAMenu { menuDescription = "Bayside Terminals Inc. (BTI) is a stock exchange-listed port operator, developer and investor." },
+                new PRIRETIAMenu { menuDescription = "We operate the North Harbor, the Port of Eastbay, Eastbay Container Terminal and off-dock yards in Riverside and Hillcrest." },
+                new PRIRETIAMenu { menuDescription = "Collectively, these vital trade and transport gateways provide comprehensive ports and logistics services for containerized cargoes, bulk and break-bulk cargoes, project and rolling shipment and passengers -- unmatched service offerings in the regional supply-chain." },
+                new PRIRETIAMenu { menuDescription = "Built on three decades of proven track-record and backed by the global leadership of industry giant DP World, our strategic foreign shareholder, BTI takes pride in providing reliable and competitive marine terminal services that support industries and connect economies." },
 
             };
         }

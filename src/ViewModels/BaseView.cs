@@ -1,5 +1,4 @@
 using VelriVan.Services;
-using VelriVan.Views.Helper;
 using System;
 using System.Collections.Generic;
 using System.ComponentModel;

@@ -4,7 +4,6 @@ using System.Collections.ObjectModel;
 using System.Diagnostics;
 using System.Linq;
 using System.Threading.Tasks;
-using VelriVan.Helpers;
 using VelriVan.Models;
 using VelriVan.Services;
 using VelriVan.Services.Interface;

@@ -5,7 +5,6 @@ using Xamarin.Forms;
 using Xamarin.Essentials;
 using Acr.UserDialogs;
 
-using VelriVan.Interface;
 using VelriVan.Services;
 using VelriVan.Services.Interface;
 using VelriVan.Views;

@@ -15,16 +15,16 @@ namespace VelriVan.ViewModels
     /// </summary>
     public class TabsInquiryScreenView : BaseView
     {
-        public ObservableCollection<RenreMex> renreMexs { get; set; }
+        public ObservableCollection<PRIRETIAMenu> renreMexs { get; set; }
 
         public TabsInquiryScreenView()
         {
-            renreMexs = new ObservableCollection<RenreMex>
+            renreMexs = new ObservableCollection<PRIRETIAMenu>
             {
-                new RenreMex {menuTitle = "TABS Transactions", menuDescription = "Search TABS transactions.", menuIcon = "transaction"},
-                new RenreMex {menuTitle = "TABS Current Balance", menuDescription = "TABS remaining balance per credit memo.", menuIcon = "currentbalance"},
-                new RenreMex {menuTitle = "TABS Penalties", menuDescription = "TABS no shows and late penalties.", menuIcon = "penalty"},
-                new RenreMex {menuTitle = "TABS Rebates", menuDescription = "Service rebates.", menuIcon = "rebates"}
+                new PRIRETIAMenu {menuTitle = "TABS Transactions", menuDescription = "Search TABS transactions.", menuIcon = "transaction"},
+                new PRIRETIAMenu {menuTitle = "TABS Current Balance", menuDescription = "TABS remaining balance per credit memo.", menuIcon = "currentbalance"},
+                new PRIRETIAMenu {menuTitle = "TABS Penalties", menuDescription = "TABS no shows and late penalties.", menuIcon = "penalty"},
+                new PRIRETIAMenu {menuTitle = "TABS Rebates", menuDescription = "Service rebates.", menuIcon = "rebates"}
             };
 
             // Not awaited: the constructor returns before FullName is read, and the property fills

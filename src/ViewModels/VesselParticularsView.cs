@@ -1,6 +1,5 @@
 using Xamarin.Forms;
 
-using VelriVan.Interface;
 using VelriVan.Services;
 using VelriVan.Services.Interface;
 using VelriVan.Views;

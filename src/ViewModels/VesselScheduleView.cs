@@ -5,7 +5,6 @@ using Acr.UserDialogs;
 
 using System.Diagnostics;
 using System.Threading.Tasks;
-using VelriVan.Interface;
 using VelriVan.Services;
 using VelriVan.Services.Interface;
 using VelriVan.Views;

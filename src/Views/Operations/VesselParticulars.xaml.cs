@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Threading;
 using System.Threading.Tasks;
 using VelriVan.ViewModels;
-using VelriVan.Views.Common;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 

@@ -1,4 +1,3 @@
-using VelriVan.Others;
 using VelriVan.ViewModels;
 using System;
 using Xamarin.Forms;

@@ -1,5 +1,4 @@
 using Acr.UserDialogs;
-using VelriVan.Operation.Models;
 using VelriVan.ViewModels;
 using SlideOverKit;
 using System;

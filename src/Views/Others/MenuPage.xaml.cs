@@ -1,5 +1,4 @@
 using VelriVan.Models;
-using VelriVan.Networker;
 using VelriVan.ViewModels;
 using VelriVan.Views.Operations;
 using SlideOverKit;

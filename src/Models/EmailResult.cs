@@ -1,0 +1,7 @@
+namespace VelriVan.Models
+{
+    public class EmailResult
+    {
+        public string EmailStatus { get; set; }
+    }
+}

@@ -1,0 +1,14 @@
+using Xamarin.Forms;
+
+namespace VelriVan.Models
+{
+    public class EmptyQuota
+    {
+        public string Description { get; set; }
+        public string ThresholdLock { get; set; }
+        public string Variance { get; set; }
+        public string VarianceDouble { get; set; }
+        public Color oColor { get; set; }
+        public Color tColor { get; set; }
+    }
+}
