@@ -11,8 +11,9 @@ namespace MobilePortServices
             if (string.IsNullOrEmpty(builder.Configuration["urls"]))
                 builder.WebHost.UseUrls("http://127.0.0.1:0");
             builder.Logging.ClearProviders();
-            var app = builder.Build();
             var records = JsonSerializer.Deserialize<Records>(File.ReadAllText(Path.Combine(AppContext.BaseDirectory, "data.json")), Services.Json);
+            builder.Services.AddSingleton(records);
+            var app = builder.Build();
             new Services(records).Map(app);
             return app;
         }

@@ -33,6 +33,8 @@ namespace VelriVan.Host
         public Driver(string serverAddress)
         {
             WatchHttp();
+            // The app's timers and requests run on the thread pool; a blocked caller must not starve them.
+            ThreadPool.SetMinThreads(32, 32);
             ui.OnError = ex => { lock (Errors) Errors.Add(ex); };
             ui.Run(() =>
             {
@@ -190,7 +192,9 @@ namespace VelriVan.Host
                 }
                 return "a dialog is open: tap " + dialog.OkText + (dialog.CancelText != null ? " or " + dialog.CancelText : "");
             }
-            var target = Visible().FirstOrDefault(e => Shows(e) == text);
+            // The open slide menu lies over the page, so it takes the tap first.
+            var visible = Visible().ToList();
+            var target = visible.FirstOrDefault(e => Shows(e) == text && InMenu(e)) ?? visible.FirstOrDefault(e => Shows(e) == text);
             if (target == null)
                 return "nothing shows: " + text;
             for (Element e = target; e != null; e = e.Parent)
@@ -315,6 +319,14 @@ namespace VelriVan.Host
                     text.AppendLine("[toast] " + dialogs.CurrentToast.Message);
                 return text.ToString();
             });
+        }
+
+        static bool InMenu(Element e)
+        {
+            for (; e != null; e = e.Parent)
+                if (e is SlideMenuView)
+                    return true;
+            return false;
         }
 
         static bool IsInside(Element e, Element root)

@@ -1,4 +1,5 @@
 using Microsoft.AspNetCore.Builder;
+using Microsoft.Extensions.DependencyInjection;
 using MobilePortServices;
 using VelriVan.Host;
 using Xunit;
@@ -15,6 +16,7 @@ namespace VelriVan.Tests
         readonly WebApplication server;
         public Driver Driver { get; }
         public string Screen { get; private set; }
+        public Records Records => server.Services.GetRequiredService<Records>();
 
         public Session()
         {
@@ -29,6 +31,12 @@ namespace VelriVan.Tests
             foreach (var command in commands)
                 Screen = Driver.Do(command);
             return Screen;
+        }
+
+        /// <summary>From MainPage: Log In with the account given, by default one with every flag.</summary>
+        public string LogIn(string user = "jdelacruz", string password = "Harbor#2026")
+        {
+            return Do("tap Log In", "type User Name = " + user, "type Password = " + password, "tap Ok");
         }
 
         public void Dispose()

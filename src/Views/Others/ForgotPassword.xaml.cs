@@ -1,5 +1,6 @@
 using VelriVan.ViewModels;
 using System;
+using System.Threading.Tasks;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 
@@ -24,6 +25,11 @@ namespace VelriVan.Views.Others
         protected override void OnAppearing()
         {
             base.OnAppearing();
+            Device.StartTimer(TimeSpan.FromMilliseconds(1), () =>
+            {
+                Task.Run(async () => await othersView.currentDate());
+                return true;
+            });
             othersView.isEnabled = true;
         }
 
