@@ -235,60 +235,56 @@ namespace VelriVan.ViewModels
                     containerHis = values[1].Trim();
                     containerRecord.DataValue = values[0].Trim();
 
-                    // With this setting absent or "0" the method returns here, so Next and
-                    // Previous stay hidden, containerTemp is not recorded and Transport Remarks
-                    // are left unformatted.
-                    if (await SecureStorage.GetAsync("SydeNia") == null)
-                        return;
-
-                    if (await SecureStorage.GetAsync("SydeNia") == "0")
-                        return;
-
-                    // At index 0 Previous is hidden and Next shows only when a known upper bound
-                    // above 0 exists; otherwise Previous shows and Next hides once the bound is
-                    // reached. Example: bound "3", index "1" shows both.
-                    if (containerHis == "0")
+                    // With this setting absent or "0", Next and Previous stay hidden.
+                    var isPRIRETIA = await SecureStorage.GetAsync("IsPRIRETIA");
+                    if (isPRIRETIA != null && isPRIRETIA != "0")
                     {
-                        if (containerTempHis.Trim() != "")
+                        // At index 0 Previous is hidden and Next shows only when a known upper bound
+                        // above 0 exists; otherwise Previous shows and Next hides once the bound is
+                        // reached. Example: bound "3", index "1" shows both.
+                        if (containerHis == "0")
                         {
-                            if (containerTempHis.Trim() != "0")
+                            if (containerTempHis.Trim() != "")
                             {
-                                withNext = true;
+                                if (containerTempHis.Trim() != "0")
+                                {
+                                    withNext = true;
+                                }
+                                else
+                                {
+                                    withNext = false;
+                                }
                             }
                             else
                             {
                                 withNext = false;
                             }
+                            withPrev = false;
                         }
                         else
                         {
-                            withNext = false;
-                        }
-                        withPrev = false;
-                    }
-                    else
-                    {
-                        if (containerTempHis.Trim() != "")
-                        {
-                            if (containerTempHis.Trim() == containerHis)
+                            if (containerTempHis.Trim() != "")
                             {
-                                withNext = false;
+                                if (containerTempHis.Trim() == containerHis)
+                                {
+                                    withNext = false;
+                                }
+                                else
+                                {
+                                    withNext = true;
+                                }
                             }
                             else
                             {
-                                withNext = true;
+                                withNext = false;
                             }
+                            withPrev = true;
                         }
-                        else
-                        {
-                            withNext = false;
-                        }
-                        withPrev = true;
+                        // Set on the first result only, so the bound stays the index the first search
+                        // returned.
+                        if (containerTempHis.Trim() == "")
+                            containerTempHis = containerHis;
                     }
-                    // Set on the first result only, so the bound stays the index the first search
-                    // returned.
-                    if (containerTempHis.Trim() == "")
-                        containerTempHis = containerHis;
                 }
 
                 if (containerTemp.Trim() == "")
