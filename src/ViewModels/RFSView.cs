@@ -261,6 +261,7 @@ namespace VelriVan.ViewModels
                         // The callback's argument carries the customer code; a null argument
                         // leaves both code and name unchanged.
                         customerCode = e1.ToString();
+                        rfsHeader.customerCode = customerCode;
                         customerName = Xamarin.Forms.Application.Current.Properties["CustomerName"] as string;
                     }
                 };
