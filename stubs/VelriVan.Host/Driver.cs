@@ -21,6 +21,9 @@ namespace VelriVan.Host
 
         readonly UiThread ui = new UiThread();
         readonly Dictionary<View, object> itemOf = new Dictionary<View, object>();
+        // A switch with no x:Name goes by the text shown just before it, such as "with VAT?".
+        readonly Dictionary<Switch, string> switchNames = new Dictionary<Switch, string>();
+        string lastText;
         Page top;
         bool topIsModal;
 
@@ -150,7 +153,7 @@ namespace VelriVan.Host
                 "tap" => ui.Run(() => Tap(rest)),
                 "type" => ui.Run(() => Assign(rest, (name, value) => Find<Entry>(e => e.Placeholder == name || e.StyleId == name, name, e => e.Text = value))),
                 "enter" => ui.Run(() => Find<Entry>(e => e.Placeholder == rest || e.StyleId == rest, rest, e => e.SendCompleted())),
-                "toggle" => ui.Run(() => Find<Switch>(s => s.StyleId == rest, rest, s => s.IsToggled = !s.IsToggled)),
+                "toggle" => ui.Run(() => Find<Switch>(s => switchNames[s] == rest, rest, s => s.IsToggled = !s.IsToggled)),
                 "date" => ui.Run(() => Assign(rest, (name, value) => Find<DatePicker>(d => d.StyleId == name, name, d => d.Date = DateTime.Parse(value)))),
                 "screen" => null,
                 _ => "unknown command: " + verb
@@ -233,6 +236,7 @@ namespace VelriVan.Host
         IEnumerable<Element> Visible()
         {
             itemOf.Clear();
+            switchNames.Clear();
             var page = TopPage(out _);
             var list = new List<Element>();
             Walk(page, list);
@@ -246,6 +250,9 @@ namespace VelriVan.Host
             if (element is VisualElement visual && !visual.IsVisible)
                 return;
             list.Add(element);
+            if (element is Switch toggle)
+                switchNames[toggle] = toggle.StyleId ?? lastText;
+            lastText = Shows(element) ?? lastText;
             if (element is ItemsView items)
             {
                 var views = new List<View>();
@@ -337,7 +344,7 @@ namespace VelriVan.Host
             return false;
         }
 
-        static string Describe(Element e)
+        string Describe(Element e)
         {
             string disabled = e is VisualElement v && !v.IsEnabled ? " disabled" : "";
             switch (e)
@@ -347,7 +354,7 @@ namespace VelriVan.Host
                 case Button button:
                     return $"({button.Text}){disabled}";
                 case Switch toggle:
-                    return $"<{toggle.StyleId}: {(toggle.IsToggled ? "on" : "off")}>";
+                    return $"<{switchNames[toggle]}: {(toggle.IsToggled ? "on" : "off")}>";
                 case DatePicker picker:
                     return $"<{picker.StyleId}: {picker.Date:yyyy-MM-dd}>";
                 case ProgressBar bar:
