@@ -70,6 +70,12 @@ namespace VelriVan.ViewModels
             }
 
             prireTiaMenu = new PRIRETIAMenu();
+            prireTiaMenu.menuTitle = "PreAdvise Container";
+            prireTiaMenu.menuDescription = "Preadvise empty and laden containers.";
+            prireTiaMenu.menuIcon = "preadvise";
+            prireTiaMenus.Add(prireTiaMenu);
+
+            prireTiaMenu = new PRIRETIAMenu();
             prireTiaMenu.menuTitle = "Broker Pre Entry Check";
             prireTiaMenu.menuDescription = "Check container holds, payment and other related terminal validation.";
             prireTiaMenu.menuIcon = "brokerpreentry";
