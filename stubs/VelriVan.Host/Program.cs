@@ -20,6 +20,13 @@ namespace VelriVan.Host
                     continue;
                 Console.WriteLine("> " + line.Trim());
                 Console.WriteLine(driver.Do(line));
+                lock (driver.Errors)
+                {
+                    // What would stop the app on a phone: an exception left to the UI thread.
+                    foreach (var error in driver.Errors)
+                        Console.WriteLine("[error] " + error.Message);
+                    driver.Errors.Clear();
+                }
             }
             await server.StopAsync();
         }

@@ -43,6 +43,18 @@ namespace VelriVan.Tests
         }
 
         [Fact]
+        public void MainPageDropsTheSavedCredentialsOnceRememberIsOff()
+        {
+            using var app = new Session();
+            app.Do("tap Log In", "tap Remember credentials?", "tap Cancel");
+            app.LogIn();
+            app.Do("tap appIcon", "tap Log Out", "tap Confirm");
+            Assert.Contains("[User Name: jdelacruz]", app.Do("tap Cancel", "tap Log In"));
+            // Turned off and back on: MainPage dropped them meanwhile.
+            Assert.Contains("[User Name: ]", app.Do("tap Remember credentials?", "tap Cancel", "tap Log In", "tap Remember credentials?", "tap Cancel", "tap Log In"));
+        }
+
+        [Fact]
         public void LocationSwitchesExcludeEachOtherAndTheChoiceCarriesOn()
         {
             using var app = new Session();
