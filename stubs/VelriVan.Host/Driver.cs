@@ -97,7 +97,8 @@ namespace VelriVan.Host
 
         static void WatchHttp()
         {
-            if (Interlocked.Exchange(ref httpInFlight, 0) != 0 || watching)
+            Interlocked.Exchange(ref httpInFlight, 0);
+            if (watching)
                 return;
             watching = true;
             DiagnosticListener.AllListeners.Subscribe(new Observer<DiagnosticListener>(listener =>
