@@ -78,10 +78,8 @@ namespace VelriVan.ViewModels
                                 await SecureStorage.SetAsync("Fullname", items.Fullname);
                                 await SecureStorage.SetAsync("UserName", items.UserName);
 
-                                // These flags are only ever set, never removed here, so values
-                                // from an earlier login remain when the new user lacks them.
-                                if (items.IsSLEIR == 1) await SecureStorage.SetAsync("IsSLEIR", "1");
-                                if (items.IsPRIRETIA == true) await SecureStorage.SetAsync("IsPRIRETIA", "1");
+                                await SecureStorage.SetAsync("IsSLEIR", items.IsSLEIR == 1 ? "1" : "0");
+                                await SecureStorage.SetAsync("IsPRIRETIA", items.IsPRIRETIA == true ? "1" : "0");
 
                                 // WithBoomGate and SecurityCode are always written, so an earlier
                                 // user's code cannot carry over.

@@ -73,21 +73,20 @@ namespace VelriVan.Tests
         [Fact]
         public void OperationalTilesFollowTheUsersFlags()
         {
-            using (var app = new Session())
-            {
-                app.LogIn();
-                string all = app.Do("tap Operational Inquiry");
-                Assert.Contains("| Boom Gate |", all);
-                Assert.Contains("| Demurrage Validity |", all);
-            }
-            using (var app = new Session())
-            {
-                app.LogIn("msantos", "Quay-4417");
-                string plain = app.Do("tap Operational Inquiry");
-                Assert.DoesNotContain("| Boom Gate |", plain);
-                Assert.DoesNotContain("| Demurrage Validity |", plain);
-                Assert.Contains("| Demurrage Inquiry |", plain);
-            }
+            using var app = new Session();
+            app.LogIn();
+            string all = app.Do("tap Operational Inquiry");
+            Assert.Contains("| Boom Gate |", all);
+            Assert.Contains("| Demurrage Validity |", all);
+
+            // The next user in the same run gets only the flags of her own account.
+            app.Do("tap appIcon", "tap Log Out", "tap Confirm", "type User Name = msantos", "type Password = Quay-4417", "tap Ok");
+            string plain = app.Do("tap Operational Inquiry");
+            Assert.DoesNotContain("| Boom Gate |", plain);
+            Assert.DoesNotContain("| Demurrage Validity |", plain);
+            Assert.Contains("| Demurrage Inquiry |", plain);
+            string inquiry = app.Do("tap Container Inquiry", "type Container Number = TGHU8812345", "enter Container Number");
+            Assert.DoesNotContain("Previous", inquiry);
         }
 
         [Fact]

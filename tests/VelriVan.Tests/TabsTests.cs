@@ -22,7 +22,7 @@ namespace VelriVan.Tests
         {
             using var app = OnTabsScreen("TABS Transactions");
             string week = Search(app, "2026-12-01", "2026-12-07");
-            Assert.Contains("  * Booking Reference | BK-100201 | Container Number | Gated In | TGHU8812345 | 2026-12-01 10:15 |", week);
+            Assert.Contains("  * Booking Reference | BK-100201 | Container Number | Gated In | TGHU8812345 | 2026-12-01 10:15 | Date And Time Zone | Status | 2026-12-01 09:00 | Import pick-up", week);
             Assert.DoesNotContain("BK-100245", week);
             Assert.DoesNotContain("BK-100250", week);
             Assert.Contains("BK-100245", Search(app, "2026-12-01", "2026-12-09"));
