@@ -27,11 +27,12 @@ namespace VelriVan.BaseForm
 
         public void Start()
         {
-            var previousCancellation = cancellation;
+            var previousCancellation = new CancellationTokenSource();
+            Interlocked.Exchange(ref cancellation, previousCancellation);
             Device.StartTimer(TimeSpan.FromMilliseconds(1), () =>
             {
-                // Ends the timer on the first tick after Stop replaces the source; only the
-                // reference is compared, never the token.
+                // Ends the timer on the first tick after Stop or another Start replaces the source;
+                // only the reference is compared, never the token.
                 if (cancellation != previousCancellation)
                     return false;
 
@@ -47,6 +48,12 @@ namespace VelriVan.BaseForm
             var previousCancellation = new CancellationTokenSource();
             previousCancellation.Cancel();
             Interlocked.Exchange(ref cancellation, previousCancellation);
+        }
+
+        protected override void OnDisappearing()
+        {
+            base.OnDisappearing();
+            Stop();
         }
 
         protected override void OnAppearing()

@@ -16,12 +16,6 @@ namespace VelriVan.Services
     /// </summary>
     public class BrokerPreEntryCheckService : IBrokerPreEntryCheck<ContainerRecord>
     {
-        /// <summary>
-        /// Shared field reassigned by every call, so two calls running at once on one instance can
-        /// overwrite and dispose each other's client.
-        /// </summary>
-        private HttpClient httpClient;
-
         public BrokerPreEntryCheckService()
         {
         }
@@ -47,7 +41,7 @@ namespace VelriVan.Services
         /// </summary>
         private async Task<List<ContainerRecord>> LoadBooth()
         {
-            httpClient = new HttpClient();
+            HttpClient httpClient = new HttpClient();
             // Responses over 2,000,000 bytes make the read throw, which the catch turns into the
             // empty list.
             httpClient.MaxResponseContentBufferSize = 2000000;
@@ -83,7 +77,6 @@ namespace VelriVan.Services
             finally
             {
                 httpClient.Dispose();
-                httpClient = null;
             }
         }
 
@@ -93,7 +86,7 @@ namespace VelriVan.Services
         /// </summary>
         private async Task<ContainerRecord> SendOverride(BoomGateParam boomGateParam)
         {
-            httpClient = new HttpClient();
+            HttpClient httpClient = new HttpClient();
             httpClient.MaxResponseContentBufferSize = 2000000;
 
             string RestUrl = App.MobilePortHost + "/MobilePortServices/Services/BrokerPreEntryCheckService.svc/OverrideBoomGate";
@@ -130,7 +123,6 @@ namespace VelriVan.Services
             finally
             {
                 httpClient.Dispose();
-                httpClient = null;
             }
         }
 
@@ -140,7 +132,7 @@ namespace VelriVan.Services
         /// </summary>
         private async Task<ContainerRecord> LoadData(ContainerRecordParams containerRecordParams)
         {
-            httpClient = new HttpClient();
+            HttpClient httpClient = new HttpClient();
             httpClient.MaxResponseContentBufferSize = 2000000;
 
             string RestUrl = App.MobilePortHost + "/MobilePortServices/Services/BrokerPreEntryCheckService.svc/GetBrokerPreEntryCheck";
@@ -197,7 +189,6 @@ namespace VelriVan.Services
             finally
             {
                 httpClient.Dispose();
-                httpClient = null;
             }
         }
     }

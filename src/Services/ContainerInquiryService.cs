@@ -16,7 +16,6 @@ namespace VelriVan.Services
     /// </summary>
     public class ContainerInquiryService : IContainerInquiry<ContainerRecord>
     {
-        HttpClient httpClient;
         public ContainerInquiryService()
         {
 
@@ -33,7 +32,7 @@ namespace VelriVan.Services
         /// </summary>
         private async Task<IEnumerable<ContainerRecord>> LoadData(ContainerRecordParams containerRecordParams)
         {
-            httpClient = new HttpClient();
+            HttpClient httpClient = new HttpClient();
             httpClient.MaxResponseContentBufferSize = 2000000;
 
             string RestUrl = App.MobilePortHost + "/MobilePortServices/Services/ContainerInquiryService.svc/GetContainerRecords";
@@ -93,7 +92,6 @@ namespace VelriVan.Services
             finally
             {
                 httpClient.Dispose();
-                httpClient = null;
             }
         }
     }

@@ -15,7 +15,6 @@ namespace VelriVan.Services
     /// </summary>
     public class ContainerOLRSService : IContainerOLRS<ContainerOLRS>
     {
-        HttpClient httpClient;
         public ContainerOLRSService()
         {
 
@@ -32,7 +31,7 @@ namespace VelriVan.Services
         /// </summary>
         private async Task<IEnumerable<ContainerOLRS>> LoadData(BillingParameters billingParameters)
         {
-            httpClient = new HttpClient();
+            HttpClient httpClient = new HttpClient();
             httpClient.MaxResponseContentBufferSize = 2000000;
 
             string RestUrl = App.MobilePortHost + "/MobilePortServices/Services/OLRSService.svc/GetOLRS";
@@ -69,7 +68,6 @@ namespace VelriVan.Services
             finally
             {
                 httpClient.Dispose();
-                httpClient = null;
             }
         }
     }

@@ -16,7 +16,6 @@ namespace VelriVan.Services
     /// </summary>
     public class DemurrageValidityService : IDemurrageValidity<ContainerRecord>
     {
-        HttpClient httpClient;
         public DemurrageValidityService()
         {
 
@@ -38,7 +37,7 @@ namespace VelriVan.Services
         /// </summary>
         private async Task<IEnumerable<ContainerRecord>> LoadData(ContainerRecordParams containerRecordParams)
         {
-            httpClient = new HttpClient();
+            HttpClient httpClient = new HttpClient();
             httpClient.MaxResponseContentBufferSize = 2000000;
 
             string RestUrl = App.MobilePortHost + "/MobilePortServices/Services/DemurrageValidityService.svc/GetSLEIR";
@@ -73,17 +72,16 @@ namespace VelriVan.Services
             finally
             {
                 httpClient.Dispose();
-                httpClient = null;
             }
         }
 
         /// <summary>
-        /// Write side; an empty result can mean the update was rejected or that the request never
-        /// reached the server, and this method does not distinguish them.
+        /// Write side; an empty result means the update was rejected, and a request that fails
+        /// throws to the caller.
         /// </summary>
         private async Task<IEnumerable<ContainerRecord>> UpdateData(DemurrageValidity demurrageValidity)
         {
-            httpClient = new HttpClient();
+            HttpClient httpClient = new HttpClient();
             httpClient.MaxResponseContentBufferSize = 2000000;
 
             string RestUrl = App.MobilePortHost + "/MobilePortServices/Services/DemurrageValidityService.svc/UpdateSLEIR";
@@ -117,12 +115,11 @@ namespace VelriVan.Services
             }
             catch (Exception)
             {
-                return containerRecords;
+                throw;
             }
             finally
             {
                 httpClient.Dispose();
-                httpClient = null;
             }
         }
     }

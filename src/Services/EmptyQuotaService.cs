@@ -15,7 +15,6 @@ namespace VelriVan.Services
     /// </summary>
     public class EmptyQuotaService : IEmptyQuota<EmptyQuota>
     {
-        HttpClient httpClient;
         public EmptyQuotaService()
         {
 
@@ -32,7 +31,7 @@ namespace VelriVan.Services
         /// </summary>
         private async Task<IEnumerable<EmptyQuota>> LoadData()
         {
-            httpClient = new HttpClient();
+            HttpClient httpClient = new HttpClient();
             httpClient.MaxResponseContentBufferSize = 2000000;
 
             string RestUrl = App.MobilePortHost + "/MobilePortServices/Services/EmptyQuotaService.svc/GetEmptyQuotas";
@@ -108,7 +107,6 @@ namespace VelriVan.Services
             finally
             {
                 httpClient.Dispose();
-                httpClient = null;
             }
         }
     }

@@ -18,13 +18,6 @@ namespace VelriVan.Services
     /// </summary>
     public class InvoiceNumberService : IInvoiceNumber<InvoiceNumber>
     {
-        /// <summary>
-        /// This field is replaced at the start of each load and nulled in its finally block, so two
-        /// overlapping calls on one instance share it. The second call overwrites the first's
-        /// client, and the first finally can dispose or null the client the other is still using.
-        /// </summary>
-        HttpClient httpClient;
-
         public InvoiceNumberService()
         {
         }
@@ -56,7 +49,7 @@ namespace VelriVan.Services
 
         async Task<IEnumerable<InvoiceNumber>> LoadData(BillingParameters billingParameters)
         {
-            httpClient = new HttpClient();
+            HttpClient httpClient = new HttpClient();
             // Caps a buffered reply at 2,000,000 bytes (1000000 * 2). A larger reply makes the
             // read throw, and the catch then returns the empty default.
             httpClient.MaxResponseContentBufferSize = 1000000 * 2;
@@ -105,13 +98,12 @@ namespace VelriVan.Services
                 // Runs on every path, including the early returns in try and catch, so each call
                 // disposes the client it created.
                 httpClient.Dispose();
-                httpClient = null;
             }
         }
 
         async Task<InvoiceHeader> LoadHeader(BillingParameters billingParameters)
         {
-            httpClient = new HttpClient();
+            HttpClient httpClient = new HttpClient();
             httpClient.MaxResponseContentBufferSize = 1000000 * 2;
             string RestUrl = App.BillingHost + "/MobilePortServices/Services/InvoiceNumberService.svc/GetInvoiceDetails";
 
@@ -154,13 +146,12 @@ namespace VelriVan.Services
             finally
             {
                 httpClient.Dispose();
-                httpClient = null;
             }
         }
 
         async Task<Arrastre> LoadArrastre(BillingParameters billingParameters)
         {
-            httpClient = new HttpClient();
+            HttpClient httpClient = new HttpClient();
             httpClient.MaxResponseContentBufferSize = 1000000 * 2;
             string RestUrl = App.BillingHost + "/MobilePortServices/Services/InvoiceNumberService.svc/CreateArrastreProforma";
 
@@ -199,13 +190,12 @@ namespace VelriVan.Services
             finally
             {
                 httpClient.Dispose();
-                httpClient = null;
             }
         }
 
         async Task<Storage> LoadStorage(BillingParameters billingParameters)
         {
-            httpClient = new HttpClient();
+            HttpClient httpClient = new HttpClient();
             httpClient.MaxResponseContentBufferSize = 1000000 * 2;
             string RestUrl = App.BillingHost + "/MobilePortServices/Services/InvoiceNumberService.svc/CreateStorageProforma";
 
@@ -241,13 +231,12 @@ namespace VelriVan.Services
             finally
             {
                 httpClient.Dispose();
-                httpClient = null;
             }
         }
 
         async Task<Reefer> LoadReefer(BillingParameters billingParameters)
         {
-            httpClient = new HttpClient();
+            HttpClient httpClient = new HttpClient();
             httpClient.MaxResponseContentBufferSize = 1000000 * 2;
             string RestUrl = App.BillingHost + "/MobilePortServices/Services/InvoiceNumberService.svc/CreateReeferProforma";
 
@@ -283,7 +272,6 @@ namespace VelriVan.Services
             finally
             {
                 httpClient.Dispose();
-                httpClient = null;
             }
         }
     }

@@ -16,12 +16,6 @@ namespace VelriVan.Services
     /// </summary>
     public class MiscellaneousService: IMiscellaneous<UserInformation>
     {
-        /// <summary>
-        /// The client is created and disposed within each call. Overlapping calls on one instance
-        /// race on this shared field.
-        /// </summary>
-        HttpClient httpClient;
-
         public MiscellaneousService()
         {
         }
@@ -43,7 +37,7 @@ namespace VelriVan.Services
 
         async Task<UserInformation> LoadData(UserInformation userInformation)
         {
-            httpClient = new HttpClient();
+            HttpClient httpClient = new HttpClient();
             // Replies over 2,000,000 bytes fail the read, and the catch returns the default.
             httpClient.MaxResponseContentBufferSize = 1000000 * 2;
             string RestUrl = App.BillingHost + "/MobilePortServices/Services/MiscellaneousService.svc/ValidateLogIn";
@@ -85,13 +79,12 @@ namespace VelriVan.Services
             finally
             {
                 httpClient.Dispose();
-                httpClient = null;
             }
         }
 
         async Task<EmailResult> SendMail(EmailSender emailSender)
         {
-            httpClient = new HttpClient();
+            HttpClient httpClient = new HttpClient();
             httpClient.MaxResponseContentBufferSize = 1000000 * 2;
             string RestUrl = App.BillingHost + "/MobilePortServices/Services/MiscellaneousService.svc/SendMail";
 
@@ -131,13 +124,12 @@ namespace VelriVan.Services
             finally
             {
                 httpClient.Dispose();
-                httpClient = null;
             }
         }
 
         async Task<EmailResult> SendPassword(EmailSender emailSender)
         {
-            httpClient = new HttpClient();
+            HttpClient httpClient = new HttpClient();
             httpClient.MaxResponseContentBufferSize = 1000000 * 2;
             string RestUrl = App.BillingHost + "/MobilePortServices/Services/MiscellaneousService.svc/SendPassword";
 
@@ -176,7 +168,6 @@ namespace VelriVan.Services
                 // Disposes even when the post threw, so a failed send does not leave the client
                 // open.
                 httpClient.Dispose();
-                httpClient = null;
             }
         }
     }

@@ -223,6 +223,7 @@ namespace VelriVan.ViewModels
                     {
                         UserDialogs.Instance.HideLoading();
                     });
+                    result.GetAwaiter().GetResult();
                 });
 
                 // The service sends this row as "number - index"; the index after the dash drives
@@ -329,6 +330,7 @@ namespace VelriVan.ViewModels
             catch (Exception ex)
             {
                 Debug.WriteLine(ex);
+                ShowAlert("Something went wrong, please try again.", "Container Inquiry");
             }
             finally
             {

@@ -78,8 +78,7 @@ namespace VelriVan.ViewModels
             {
                 ContainerRecordParams containerRecordParams = new ContainerRecordParams();
 
-                // Throws when containerNumber is null; the catch then only writes the exception to
-                // debug output.
+                // Throws when containerNumber is null; the catch then shows an alert.
                 containerRecordParams.CN = containerNumber.ToUpper();
                 containerRecordParams.HIS = "0";
                 containerRecordParams.POINTER = "L";
@@ -119,13 +118,14 @@ namespace VelriVan.ViewModels
                             }
                         }
                     }
-                }).ContinueWith((result) => Device.BeginInvokeOnMainThread(() => { UserDialogs.Instance.HideLoading(); }));
+                }).ContinueWith((result) => { Device.BeginInvokeOnMainThread(() => { UserDialogs.Instance.HideLoading(); }); result.GetAwaiter().GetResult(); });
 
 
             }
             catch (Exception ex)
             {
                 Debug.WriteLine(ex);
+                ShowAlert("Something went wrong, please try again.", "Demurrage Validity");
             }
             finally
             {
@@ -179,12 +179,13 @@ namespace VelriVan.ViewModels
                                 }
                             }
                         }
-                    }).ContinueWith((result) => Device.BeginInvokeOnMainThread(() => { UserDialogs.Instance.HideLoading(); }));
+                    }).ContinueWith((result) => { Device.BeginInvokeOnMainThread(() => { UserDialogs.Instance.HideLoading(); }); result.GetAwaiter().GetResult(); });
                 }
             }
             catch (Exception ex)
             {
                 Debug.WriteLine(ex);
+                ShowAlert("Something went wrong, please try again.", "Demurrage Validity");
             }
             finally
             {

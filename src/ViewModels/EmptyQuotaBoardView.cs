@@ -59,12 +59,13 @@ namespace VelriVan.ViewModels
                     // once through the property setter.
                     emptyQuotas = new ObservableCollection<EmptyQuota>(items);
 
-                }).ContinueWith((result) => Device.BeginInvokeOnMainThread(() => { UserDialogs.Instance.HideLoading(); }));
+                }).ContinueWith((result) => { Device.BeginInvokeOnMainThread(() => { UserDialogs.Instance.HideLoading(); }); result.GetAwaiter().GetResult(); });
 
             }
             catch (Exception ex)
             {
                 Debug.WriteLine(ex);
+                ShowAlert("Something went wrong, please try again.", "Empty Quota Board");
             }
             finally
             {

@@ -61,7 +61,7 @@ namespace VelriVan.ViewModels
                 }
 
                 // Not awaited, because constructors cannot be async; the header arrives later
-                // through invoiceHeader change notification, and errors are only logged inside the
+                // through invoiceHeader change notification, and errors are shown as an alert by the
                 // method.
                 ExecuteSearchItemsCommand();
             }
@@ -93,11 +93,12 @@ namespace VelriVan.ViewModels
                     // Replaces the header object as a whole, so bindings see one property change.
                     invoiceHeader = items;
 
-                }).ContinueWith((result) => Device.BeginInvokeOnMainThread(() => { UserDialogs.Instance.HideLoading(); }));
+                }).ContinueWith((result) => { Device.BeginInvokeOnMainThread(() => { UserDialogs.Instance.HideLoading(); }); result.GetAwaiter().GetResult(); });
             }
             catch (Exception ex)
             {
                 Debug.WriteLine(ex);
+                ShowAlert("Something went wrong, please try again.", "Invoice Details");
             }
             finally
             {

@@ -69,10 +69,9 @@ namespace VelriVan.ViewModels
             {
                 BillingParameters billingParameters = new BillingParameters();
 
-                // Both text fields are upper-cased, so both must be filled; a null field throws
-                // and the search only logs it.
-                billingParameters.RegistryNumber = registryNumber.ToUpper();
-                billingParameters.BillOfLading = blNumber.ToUpper();
+                // Both text fields are upper-cased; a field left empty is sent as null.
+                billingParameters.RegistryNumber = registryNumber?.ToUpper();
+                billingParameters.BillOfLading = blNumber?.ToUpper();
                 billingParameters.VoyageYear = voyageYear;
                 billingParameters.Location = Convert.ToInt32(await SecureStorage.GetAsync("Location"));
 
@@ -86,11 +85,12 @@ namespace VelriVan.ViewModels
                 {
                     var items = await invoiceNumberData.GetSearchItemsAsync(billingParameters);
                     invoiceNumbers = new ObservableCollection<InvoiceNumber>(items);
-                }).ContinueWith((result) => Device.BeginInvokeOnMainThread(() => { UserDialogs.Instance.HideLoading(); }));
+                }).ContinueWith((result) => { Device.BeginInvokeOnMainThread(() => { UserDialogs.Instance.HideLoading(); }); result.GetAwaiter().GetResult(); });
             }
             catch (Exception ex)
             {
                 Debug.WriteLine(ex);
+                ShowAlert("Something went wrong, please try again.", "Billing Inquiry");
             }
             finally
             {

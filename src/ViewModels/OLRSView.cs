@@ -40,8 +40,8 @@ namespace VelriVan.ViewModels
             try
             {
                 BillingParameters billingParameters = new BillingParameters();
-                billingParameters.RegistryNumber = registryNumber.ToUpper();
-                billingParameters.BillOfLading = blNumber.ToUpper();
+                billingParameters.RegistryNumber = registryNumber?.ToUpper();
+                billingParameters.BillOfLading = blNumber?.ToUpper();
                 billingParameters.VoyageYear = voyageYear;
                 billingParameters.Location = Convert.ToInt32(await SecureStorage.GetAsync("Location"));
                 containerOLRSs.Clear();
@@ -51,14 +51,16 @@ namespace VelriVan.ViewModels
                     IEnumerable<ContainerOLRS> items = await containerOLRS.GetSearchItemsAsync(billingParameters);
                     containerOLRSs = new ObservableCollection<ContainerOLRS>(items);
                 })
-                .ContinueWith(result => Device.BeginInvokeOnMainThread(() =>
+                .ContinueWith(result =>
                 {
-                    UserDialogs.Instance.HideLoading();
-                }));
+                    Device.BeginInvokeOnMainThread(() => UserDialogs.Instance.HideLoading());
+                    result.GetAwaiter().GetResult();
+                });
             }
             catch (Exception ex)
             {
                 Debug.WriteLine(ex);
+                ShowAlert("Something went wrong, please try again.", "BOC OLRS Status");
             }
             finally
             {

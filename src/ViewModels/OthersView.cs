@@ -57,14 +57,16 @@ namespace VelriVan.ViewModels
                         ShowAlert(items.EmailStatus, "Contact Us");
                     }
             })
-                .ContinueWith(result => Device.BeginInvokeOnMainThread(() =>
+                .ContinueWith(result =>
                 {
-                    UserDialogs.Instance.HideLoading();
-                }));
+                    Device.BeginInvokeOnMainThread(() => UserDialogs.Instance.HideLoading());
+                    result.GetAwaiter().GetResult();
+                });
             }
             catch (Exception ex)
             {
                 Debug.WriteLine(ex);
+                ShowAlert("Something went wrong, please try again.", "Contact Us");
             }
             finally
             {
@@ -100,14 +102,16 @@ namespace VelriVan.ViewModels
                         ShowAlert(items.EmailStatus, "Forgot Password");
                     }
                 })
-                .ContinueWith(result => Device.BeginInvokeOnMainThread(() =>
+                .ContinueWith(result =>
                 {
-                    UserDialogs.Instance.HideLoading();
-                }));
+                    Device.BeginInvokeOnMainThread(() => UserDialogs.Instance.HideLoading());
+                    result.GetAwaiter().GetResult();
+                });
             }
             catch (Exception ex)
             {
                 Debug.WriteLine(ex);
+                ShowAlert("Something went wrong, please try again.", "Forgot Password");
             }
             finally
             {

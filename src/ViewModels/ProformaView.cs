@@ -101,8 +101,8 @@ namespace VelriVan.ViewModels
             {
                 BillingParameters billingParameters = new BillingParameters();
 
-                billingParameters.RegistryNumber = registryNumber.ToUpper();
-                billingParameters.BillOfLading = blNumber.ToUpper();
+                billingParameters.RegistryNumber = registryNumber?.ToUpper();
+                billingParameters.BillOfLading = blNumber?.ToUpper();
                 billingParameters.VoyageYear = voyageYear;
                 billingParameters.Location = Convert.ToInt32(await SecureStorage.GetAsync("Location"));
                 billingParameters.WithVAT = withVAT;
@@ -134,11 +134,12 @@ namespace VelriVan.ViewModels
                                 "BOC Status", reefer.BOCStatus, reefer.grossAmount, reefer.vatAmount, reefer.invAmount);
                             break;
                     }
-                }).ContinueWith((result) => Device.BeginInvokeOnMainThread(() => { UserDialogs.Instance.HideLoading(); }));
+                }).ContinueWith((result) => { Device.BeginInvokeOnMainThread(() => { UserDialogs.Instance.HideLoading(); }); result.GetAwaiter().GetResult(); });
             }
             catch (Exception ex)
             {
                 Debug.WriteLine(ex);
+                ShowAlert("Something went wrong, please try again.", "Import Proforma");
             }
             finally
             {

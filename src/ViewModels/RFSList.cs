@@ -145,7 +145,7 @@ namespace VelriVan.ViewModels
             {
                 if (Application.Current.Properties.ContainsKey("ServiceList"))
                 {
-                    if (stringToSearch.Trim() == "")
+                    if (string.IsNullOrWhiteSpace(stringToSearch))
                     {
                         serviceDatas = Application.Current.Properties["ServiceList"] as ObservableCollection<ServiceData>;
                     }
@@ -218,11 +218,13 @@ namespace VelriVan.ViewModels
                     {
                         UserDialogs.Instance.HideLoading();
                     });
+                    result.GetAwaiter().GetResult();
                 });
             }
             catch (Exception ex)
             {
                 Debug.WriteLine(ex);
+                ShowAlert("Something went wrong, please try again.", "Request For Services");
             }
             finally
             {
@@ -326,13 +328,14 @@ namespace VelriVan.ViewModels
                     s.rfsNumber = "";
                     s.serviceCode = serviceCode;
                     s.serviceDescription = serviceDescription;
-                    rfsDetails.Add(s);
+                    Device.BeginInvokeOnMainThread(() => rfsDetails.Add(s));
                 }).ContinueWith((result) =>
                 {
                     Device.BeginInvokeOnMainThread(() =>
                     {
                         UserDialogs.Instance.HideLoading();
                     });
+                    result.GetAwaiter().GetResult();
                 });
                 ShowAlert("Service added in the list!", "Add Service Request");
 
@@ -340,6 +343,7 @@ namespace VelriVan.ViewModels
             catch (Exception ex)
             {
                 Debug.WriteLine(ex);
+                ShowAlert("Something went wrong, please try again.", "Add Service Request");
             }
             finally
             {

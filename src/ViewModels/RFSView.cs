@@ -121,8 +121,7 @@ namespace VelriVan.ViewModels
                     UserDialogs.Instance.ShowLoading("Searching for Container Number " + containerNumber + " ..", MaskType.Black);
                 });
 
-                // The ContinueWith task is what gets awaited, so it completes even when the lookup
-                // faults; any exception from the lookup is swallowed here and never reaches the
+                // The continuation hides the loading dialog and passes a failed lookup on to the
                 // catch block.
                 await Task.Run(async () =>
                 {
@@ -165,12 +164,14 @@ namespace VelriVan.ViewModels
                     {
                         UserDialogs.Instance.HideLoading();
                     });
+                    result.GetAwaiter().GetResult();
                 });
 
             }
             catch (Exception ex)
             {
                 Debug.WriteLine(ex);
+                ShowAlert("Something went wrong, please try again.", "Request For Services");
             }
             finally
             {
@@ -411,10 +412,11 @@ namespace VelriVan.ViewModels
                     {
                         UserDialogs.Instance.HideLoading();
                     });
+                    result.GetAwaiter().GetResult();
                 });
 
-                // Runs after the save task ends, so the server message is shown; if the save
-                // faulted, DataValue of the empty record is shown instead.
+                // Runs after the save task ends, so the server message is shown; a failed save goes
+                // to the catch instead.
                 ShowAlert(containerRecord.DataValue, "Save Request For Services");
 
                 // Only a successful save clears the form so a new request can start.
@@ -430,6 +432,7 @@ namespace VelriVan.ViewModels
             catch (Exception ex)
             {
                 Debug.WriteLine(ex);
+                ShowAlert("Something went wrong, please try again.", "Save Request For Services");
             }
             finally
             {

@@ -112,8 +112,8 @@ namespace VelriVan.ViewModels
                     UserDialogs.Instance.ShowLoading("Checking transactions for TIN " + tinNumber + " ..", MaskType.Black);
                 });
 
-                // Awaiting the ContinueWith task means a failed lookup only hides the loading
-                // dialog; the list stays empty and no error is shown.
+                // The continuation hides the loading dialog and passes a failed lookup on to the
+                // catch, which shows an alert.
                 await Task.Run(async () =>
                 {
                     var items = await tabsInquiry.GetSearchTransactionsAsync(tabsParameters);
@@ -124,11 +124,13 @@ namespace VelriVan.ViewModels
                     {
                         UserDialogs.Instance.HideLoading();
                     });
+                    result.GetAwaiter().GetResult();
                 });
             }
             catch (Exception ex)
             {
                 Debug.WriteLine(ex);
+                ShowAlert("Something went wrong, please try again.", "TABS Transactions");
             }
             finally
             {
@@ -172,11 +174,13 @@ namespace VelriVan.ViewModels
                     {
                         UserDialogs.Instance.HideLoading();
                     });
+                    result.GetAwaiter().GetResult();
                 });
             }
             catch (Exception ex)
             {
                 Debug.WriteLine(ex);
+                ShowAlert("Something went wrong, please try again.", "TABS Penalties");
             }
             finally
             {
@@ -219,11 +223,13 @@ namespace VelriVan.ViewModels
                     {
                         UserDialogs.Instance.HideLoading();
                     });
+                    result.GetAwaiter().GetResult();
                 });
             }
             catch (Exception ex)
             {
                 Debug.WriteLine(ex);
+                ShowAlert("Something went wrong, please try again.", "TABS Rebates");
             }
             finally
             {
@@ -262,24 +268,28 @@ namespace VelriVan.ViewModels
                 {
                     var items = await tabsInquiry.GetSearchCurrentBalancesAsync(tabsParameters);
                     tabsBalances = new ObservableCollection<TABSBalance>(items);
+                    decimal total = 0;
                     foreach (TABSBalance balance in tabsBalances)
                     {
                         // Sums ORBalance over all returned rows; e.g. 100.50 and 25 give 125.50. A
-                        // value that cannot be converted stops the sum at that row without any
-                        // message.
-                        totalBalance += Convert.ToDecimal(balance.ORBalance);
+                        // value that cannot be converted ends the search with an alert and no
+                        // total.
+                        total += Convert.ToDecimal(balance.ORBalance);
                     }
+                    totalBalance = total;
                 }).ContinueWith(result =>
                 {
                     Xamarin.Forms.Device.BeginInvokeOnMainThread(() =>
                     {
                         UserDialogs.Instance.HideLoading();
                     });
+                    result.GetAwaiter().GetResult();
                 });
             }
             catch (Exception ex)
             {
                 Debug.WriteLine(ex);
+                ShowAlert("Something went wrong, please try again.", "TABS Current Balance");
             }
             finally
             {

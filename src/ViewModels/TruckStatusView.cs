@@ -59,7 +59,7 @@ namespace VelriVan.ViewModels
             try
             {
                 ContainerRecordParams containerRecordParams = new ContainerRecordParams();
-                // Uppercased before sending; a null entry throws and is only logged.
+                // Uppercased before sending; a null entry throws and the catch shows an alert.
                 containerRecordParams.CN = containerNumber.ToUpper();
                 containerRecordParams.HIS = "0";
                 containerRecordParams.POINTER = "L";
@@ -72,7 +72,7 @@ namespace VelriVan.ViewModels
                     UserDialogs.Instance.ShowLoading("Checking Plate Number " + containerNumber + " ..", MaskType.Black);
                 });
 
-                // A failed lookup leaves the list empty and only hides the loading dialog.
+                // The continuation hides the loading dialog and passes a failed lookup on to the catch.
                 await Task.Run(async () =>
                 {
                     var items = await truckStatus.GetSearchItemsAsync(containerRecordParams);
@@ -83,11 +83,13 @@ namespace VelriVan.ViewModels
                     {
                         UserDialogs.Instance.HideLoading();
                     });
+                    result.GetAwaiter().GetResult();
                 });
             }
             catch (Exception ex)
             {
                 Debug.WriteLine(ex);
+                ShowAlert("Something went wrong, please try again.", "Truck Status");
             }
             finally
             {

@@ -81,8 +81,7 @@ namespace VelriVan.ViewModels
                     UserDialogs.Instance.ShowLoading("Looking for Vessel Schedules ..", MaskType.Black);
                 });
 
-                // Awaiting the ContinueWith task means failures leave the list empty with only the
-                // loading dialog hidden.
+                // The continuation hides the loading dialog and passes a failure on to the catch.
                 await Task.Run(async () =>
                 {
                     var items = await vesselInquiry.GetSearchItemsAsync(queryDateRange);
@@ -94,11 +93,13 @@ namespace VelriVan.ViewModels
                     {
                         UserDialogs.Instance.HideLoading();
                     });
+                    result.GetAwaiter().GetResult();
                 });
             }
             catch (Exception ex)
             {
                 Debug.WriteLine(ex);
+                ShowAlert("Something went wrong, please try again.", "Vessel Schedule");
             }
             finally
             {

@@ -30,6 +30,9 @@ namespace VelriVan.Host
         public App App { get; private set; }
         public List<Exception> Errors { get; } = new List<Exception>();
 
+        /// <summary>The timers the app has running.</summary>
+        public int Timers => ui.Run(() => ui.TimerCount);
+
         /// <summary>
         /// Starts a fresh app whose two service hosts both point at the given address.
         /// </summary>

@@ -28,6 +28,9 @@ namespace VelriVan.Host
 
         public bool IsCurrent => Thread.CurrentThread == thread;
 
+        /// <summary>How many timers are running; read it on this thread.</summary>
+        public int TimerCount => timers.Count;
+
         /// <summary>True while an action is queued or running; timers do not count.</summary>
         public bool Busy => queue.Count > 0 || Volatile.Read(ref running) > 0;
 

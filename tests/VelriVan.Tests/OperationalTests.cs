@@ -127,7 +127,13 @@ namespace VelriVan.Tests
             Assert.Contains("  * Plate Number | NBC 1234", app.Do("tap Cancel", "enter Container Number"));
             Assert.Contains("[Plate Number: NBC 1234]", app.Screen);
 
-            app.Do("type Plate Number = xyz 987", "date dateValidity = 2026-12-24", "tap Save/Update", "tap Confirm");
+            // An update that cannot reach the server says so.
+            string host = VelriVan.App.MobilePortHost;
+            VelriVan.App.MobilePortHost = "http://127.0.0.1:9";
+            Assert.Contains("[alert] Demurrage Validity: Something went wrong, please try again.", app.Do("tap Save/Update", "tap Confirm"));
+            VelriVan.App.MobilePortHost = host;
+
+            app.Do("tap OK", "type Plate Number = xyz 987", "date dateValidity = 2026-12-24", "tap Save/Update", "tap Confirm");
             string stored = app.Do("type Plate Number = ", "enter Container Number");
             Assert.Contains("[Plate Number: XYZ 987]", stored);
             Assert.Contains("<dateValidity: 2026-12-24>", stored);

@@ -8,7 +8,9 @@ namespace VelriVan.Tests
         {
             var app = new Session();
             app.LogIn();
-            app.Do("tap Operational Inquiry", "tap Request For Services (RFS)");
+            // The loading page is drawn while it waits, then the form takes its place.
+            Assert.Contains("Loading.. Please wait..", app.Do("tap Operational Inquiry", "tap Request For Services (RFS)"));
+            app.WaitFor("(Save)");
             return app;
         }
 
@@ -104,7 +106,12 @@ namespace VelriVan.Tests
             Assert.Contains("[alert] Save Request For Services: No service details found!", app.Do("tap Save"));
 
             app.Do("tap OK", "tap Add Service", "tap WEIGHING", "type Quantity/Volume = 3", "tap Add to List", "tap OK", "tap Back");
-            string saved = app.Do("tap Save");
+            // A save that cannot reach the server says so and keeps the form.
+            string host = VelriVan.App.MobilePortHost;
+            VelriVan.App.MobilePortHost = "http://127.0.0.1:9";
+            Assert.Contains("[alert] Save Request For Services: Something went wrong, please try again.", app.Do("tap Save"));
+            VelriVan.App.MobilePortHost = host;
+            string saved = app.Do("tap OK", "tap Save");
             Assert.Contains("[alert] Save Request For Services: RFS with number 000001 has been saved.", saved);
             Assert.Contains("[Container Number: ]\n[Customer Name: ]\n", saved);
             var request = Assert.Single(app.Records.Requests);

@@ -1,3 +1,4 @@
+using System.Diagnostics;
 using Microsoft.AspNetCore.Builder;
 using Microsoft.Extensions.DependencyInjection;
 using MobilePortServices;
@@ -29,7 +30,19 @@ namespace VelriVan.Tests
         public string Do(params string[] commands)
         {
             foreach (var command in commands)
+            {
                 Screen = Driver.Do(command);
+                // A page's clock runs only while it is shown: the top page's and the page's under a modal.
+                Assert.InRange(Driver.Timers, 0, 2);
+            }
+            return Screen;
+        }
+
+        /// <summary>Shows the screen again until it holds the text, for at most ten seconds.</summary>
+        public string WaitFor(string text)
+        {
+            for (var clock = Stopwatch.StartNew(); !Screen.Contains(text) && clock.ElapsedMilliseconds < 10000; Thread.Sleep(100))
+                Do("screen");
             return Screen;
         }
 

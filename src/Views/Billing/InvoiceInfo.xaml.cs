@@ -24,11 +24,14 @@ namespace VelriVan.Views.Billing
 
         public void Start()
         {
-            var localCancellation = cancellation;
+            var localCancellation = new CancellationTokenSource();
+            Interlocked.Exchange(ref cancellation, localCancellation);
             // Returning true repeats this callback every millisecond, and each tick queues
             // currentDate on a pool thread, so one call can overlap the next.
             Device.StartTimer(TimeSpan.FromMilliseconds(1), () =>
             {
+                if (localCancellation != cancellation) return false;
+
                 Task.Run(async () =>
                 {
                     await invoiceInfoView.currentDate();
@@ -44,6 +47,12 @@ namespace VelriVan.Views.Billing
             var localCancellation = new CancellationTokenSource();
             localCancellation.Cancel();
             Interlocked.Exchange(ref cancellation, localCancellation);
+        }
+
+        protected override void OnDisappearing()
+        {
+            base.OnDisappearing();
+            Stop();
         }
 
         protected override void OnAppearing()

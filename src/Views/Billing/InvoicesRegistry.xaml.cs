@@ -46,9 +46,12 @@ namespace VelriVan.Views.Billing
 
         public void Start()
         {
-            var cancellation = this.cancellation;
+            var cancellation = new CancellationTokenSource();
+            Interlocked.Exchange(ref this.cancellation, cancellation);
             Device.StartTimer(TimeSpan.FromMilliseconds(1), () =>
             {
+                if (cancellation != this.cancellation) return false;
+
                 Task.Run(async () =>
                 {
                     await invoiceView.currentDate();
@@ -63,6 +66,12 @@ namespace VelriVan.Views.Billing
             var cancellation = new CancellationTokenSource();
             cancellation.Cancel();
             Interlocked.Exchange(ref this.cancellation, cancellation);
+        }
+
+        protected override void OnDisappearing()
+        {
+            base.OnDisappearing();
+            Stop();
         }
 
         protected override async void OnAppearing()

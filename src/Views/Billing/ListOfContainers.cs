@@ -29,11 +29,14 @@ namespace VelriVan.Views.Billing
 
         public void Start()
         {
-            var viewModel = cancellation;
+            var viewModel = new CancellationTokenSource();
+            Interlocked.Exchange(ref cancellation, viewModel);
             // Returning true keeps the timer repeating for the page's lifetime; each 1 ms tick
             // queues another currentDate task, so ticks can overlap.
             Device.StartTimer(TimeSpan.FromMilliseconds(1), () =>
             {
+                if (viewModel != cancellation) return false;
+
                 Task.Run(async () =>
                 {
                     await containerListView.currentDate();
@@ -47,6 +50,12 @@ namespace VelriVan.Views.Billing
             var cts = new CancellationTokenSource();
             cts.Cancel();
             Interlocked.Exchange(ref cancellation, cts);
+        }
+
+        protected override void OnDisappearing()
+        {
+            base.OnDisappearing();
+            Stop();
         }
 
         /// <summary>

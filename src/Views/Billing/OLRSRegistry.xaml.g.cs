@@ -38,9 +38,12 @@ namespace VelriVan.Views.Billing {
         public System.Action HideMenuAction { get; set; }
 
         public void Start() {
-            var cts = cancellation;
+            var cts = new CancellationTokenSource();
+            Interlocked.Exchange(ref cancellation, cts);
             Device.StartTimer(TimeSpan.FromMilliseconds(1), () =>
             {
+                if (cts != cancellation) return false;
+
                 Task.Run(async () =>
                 {
                     await olrsView.currentDate();
@@ -53,6 +56,11 @@ namespace VelriVan.Views.Billing {
             var cts = new CancellationTokenSource();
             cts.Cancel();
             var oldcts = Interlocked.Exchange(ref cancellation, cts);
+        }
+
+        protected override void OnDisappearing() {
+            base.OnDisappearing();
+            Stop();
         }
 
         protected async override void OnAppearing() {

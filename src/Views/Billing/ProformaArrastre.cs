@@ -45,11 +45,14 @@ namespace VelriVan.Views.Billing
         #region Timer
         public void Start()
         {
-            var cts = cancellation;
+            var cts = new CancellationTokenSource();
+            Interlocked.Exchange(ref cancellation, cts);
             // Returning true from the callback keeps Device.StartTimer rescheduling it, so
             // currentDate runs again on each tick, off the UI thread through Task.Run.
             Device.StartTimer(TimeSpan.FromMilliseconds(1), () =>
             {
+                if (cts != cancellation) return false;
+
                 Task.Run(async () =>
                 {
                     await proformaView.currentDate();
@@ -63,6 +66,12 @@ namespace VelriVan.Views.Billing
             var cts = new CancellationTokenSource();
             cts.Cancel();
             Interlocked.Exchange(ref cancellation, cts);
+        }
+
+        protected override void OnDisappearing()
+        {
+            base.OnDisappearing();
+            Stop();
         }
 
         protected async override void OnAppearing()

@@ -47,14 +47,17 @@ namespace VelriVan.Views.Billing
 
         public void Start()
         {
-            CancellationTokenSource localToken = cancellation;
+            CancellationTokenSource localToken = new CancellationTokenSource();
+            Interlocked.Exchange(ref cancellation, localToken);
             
 
-            // The timer callback returns true, so it fires about every millisecond for as long as
-            // the app runs and is never stopped; each tick queues a new background call to
-            // currentDate without awaiting the previous one.
+            // The timer fires about every millisecond until Stop or another Start replaces the
+            // source; each tick queues a new background call to currentDate without awaiting the
+            // previous one.
             Device.StartTimer(TimeSpan.FromMilliseconds(1), () =>
             {
+                if (localToken != cancellation) return false;
+
                 Task.Run(async () =>
                 {
                     await proformaView.currentDate();
@@ -67,14 +70,20 @@ namespace VelriVan.Views.Billing
         }
         public void Stop()
         {
-            // Stop swaps in an already-cancelled source, so anything that later reads cancellation
-            // sees a cancelled token; Start only copies the field and does not check it.
+            // Stop swaps in an already-cancelled source, so the timer Start began ends on its next
+            // tick.
             CancellationTokenSource localToken = new CancellationTokenSource();
 
             localToken.Cancel();
 
             Interlocked.Exchange(ref cancellation, localToken);
 
+        }
+
+        protected override void OnDisappearing()
+        {
+            base.OnDisappearing();
+            Stop();
         }
 
         protected override async void OnAppearing()

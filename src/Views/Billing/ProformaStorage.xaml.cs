@@ -37,11 +37,14 @@ namespace VelriVan.Views.Billing
 
         public void Start()
         {
-            var cts = cancellation;
+            var cts = new CancellationTokenSource();
+            Interlocked.Exchange(ref cancellation, cts);
             // The callback returns true, so the timer repeats every millisecond. Each tick queues
             // a fresh currentDate call on the thread pool.
             Device.StartTimer(TimeSpan.FromMilliseconds(1), () =>
             {
+                if (cts != cancellation) return false;
+
                 Task.Run(async () =>
                 {
                     await proformaView.currentDate();
@@ -57,6 +60,12 @@ namespace VelriVan.Views.Billing
             var cts = new CancellationTokenSource();
             cts.Cancel();
             Interlocked.Exchange(ref cancellation, cts);
+        }
+
+        protected override void OnDisappearing()
+        {
+            base.OnDisappearing();
+            Stop();
         }
 
         protected override async void OnAppearing()

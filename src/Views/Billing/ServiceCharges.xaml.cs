@@ -25,11 +25,14 @@ namespace VelriVan.Views.Billing
         }
         public void Start()
         {
-            var _cancel = cancellation;
+            var _cancel = new CancellationTokenSource();
+            Interlocked.Exchange(ref cancellation, _cancel);
             // Returning true makes Device.StartTimer run this callback again on every tick, and
             // each tick starts a separate thread-pool task for currentDate.
             Device.StartTimer(TimeSpan.FromMilliseconds(1), () =>
             {
+                if (_cancel != cancellation) return false;
+
                 Task.Run(async () =>
                 {
                     await detailsView.currentDate();
@@ -44,6 +47,12 @@ namespace VelriVan.Views.Billing
             _cancel.Cancel();
             // Atomically swaps in a source that is already cancelled.
             Interlocked.Exchange(ref cancellation, _cancel);
+        }
+
+        protected override void OnDisappearing()
+        {
+            base.OnDisappearing();
+            Stop();
         }
         protected override void OnAppearing()
         {

@@ -36,12 +36,15 @@ namespace VelriVan.Views.Operations
 
         public void Start()
         {
-            var c = cancellation;
+            var c = new CancellationTokenSource();
+            Interlocked.Exchange(ref cancellation, c);
 
             // Returning true keeps the timer repeating every millisecond. Each tick starts
             // currentDate on a thread-pool task without awaiting it.
             Device.StartTimer(TimeSpan.FromMilliseconds(1), () =>
             {
+                if (c != cancellation) return false;
+
                 Task.Run(async () =>
                 {
                     await brokerPreEntryView.currentDate();
@@ -56,6 +59,12 @@ namespace VelriVan.Views.Operations
             var c = new CancellationTokenSource();
             c.Cancel();
             Interlocked.Exchange(ref cancellation, c);
+        }
+
+        protected override void OnDisappearing()
+        {
+            base.OnDisappearing();
+            Stop();
         }
         protected async override void OnAppearing()
         {

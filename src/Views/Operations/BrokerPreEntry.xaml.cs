@@ -54,11 +54,14 @@ namespace VelriVan.Views.Operations
         public Action HideMenuAction { get; set; }
         public void Start()
         {
-            CancellationTokenSource ct = cancellation;
+            CancellationTokenSource ct = new CancellationTokenSource();
+            Interlocked.Exchange(ref cancellation, ct);
             // The callback returns true, so the timer fires every millisecond while the page
             // lives; each tick queues another currentDate call on a background thread.
             Device.StartTimer(TimeSpan.FromMilliseconds(1), () =>
             {
+                if (ct != cancellation) return false;
+
                 Task.Run(async () => {
                     await brokerPreEntryView.currentDate();
                 });
@@ -71,6 +74,12 @@ namespace VelriVan.Views.Operations
             CancellationTokenSource cts = new CancellationTokenSource();
             cts.Cancel();
             Interlocked.Exchange(ref cancellation, cts);
+        }
+
+        protected override void OnDisappearing()
+        {
+            base.OnDisappearing();
+            Stop();
         }
 
         protected async override void OnAppearing()
@@ -106,6 +115,7 @@ namespace VelriVan.Views.Operations
 
         private void TapGestureRecognizer_Tapped(object sender, EventArgs e)
         {
+            if (this.SlideMenu == null) return;
             if (this.SlideMenu.IsShown)
             {
                 this.HideMenuAction?.Invoke();

@@ -33,7 +33,7 @@ namespace VelriVan.Views.Operations
 
 
             // Runs without being awaited, so SlideMenu stays null until the stored login flag is
-            // read; a tap before then would throw in the tap handler.
+            // read; a tap before then shows no menu.
             CheckLogIn();
         }
         private async void CheckLogIn()
@@ -65,11 +65,14 @@ namespace VelriVan.Views.Operations
 
         public void Start()
         {
-            var cts = cancellation; 
-            // Fires every millisecond and returns true, so it never stops on its own; each tick
+            var cts = new CancellationTokenSource();
+            Interlocked.Exchange(ref cancellation, cts);
+            // Fires every millisecond until Stop or another Start replaces the source; each tick
             // queues another currentDate call on the thread pool.
             Device.StartTimer(TimeSpan.FromMilliseconds(1), () =>
             { 
+                if (cts != cancellation) return false;
+
                 Task.Run(async () => { await containerInquiryView.currentDate(); });
 
                 return true; 
@@ -80,6 +83,12 @@ namespace VelriVan.Views.Operations
             var cts = new CancellationTokenSource(); 
             cts.Cancel(); 
             Interlocked.Exchange(ref cancellation, cts); 
+        }
+
+        protected override void OnDisappearing()
+        {
+            base.OnDisappearing();
+            Stop();
         }
         protected override async void OnAppearing()
         {
@@ -116,6 +125,7 @@ namespace VelriVan.Views.Operations
         }
         private void TapGestureRecognizer_Tapped(object sender, EventArgs e)
         {
+            if (SlideMenu == null) return;
             if (SlideMenu.IsShown) { HideMenuAction?.Invoke(); } else { ShowMenuAction?.Invoke(); }
         }
 

@@ -71,12 +71,14 @@ namespace VelriVan.Views.Operations
 
         public void Start()
         {
-            var ct = cancellation;
+            var ct = new CancellationTokenSource();
+            Interlocked.Exchange(ref cancellation, ct);
 
-            // The timer repeats every millisecond for as long as the callback returns true, and
-            // nothing here ever returns false.
+            // The timer repeats every millisecond until Stop or another Start replaces the source.
             Device.StartTimer(TimeSpan.FromMilliseconds(1), () =>
             {
+                if (ct != cancellation) return false;
+
                 Task.Run(async () =>
                 {
                     // Each tick queues another run of currentDate on the thread pool without
@@ -92,9 +94,14 @@ namespace VelriVan.Views.Operations
         {
             var ct = new CancellationTokenSource();
             ct.Cancel();
-            // Stop swaps in a source that is already cancelled, but Start only copies the field
-            // into ct and never reads it, so the timer keeps running.
+            // Stop swaps in a source that is already cancelled, so the timer holding ct ends.
             Interlocked.Exchange(ref cancellation, ct);
+        }
+
+        protected override void OnDisappearing()
+        {
+            base.OnDisappearing();
+            Stop();
         }
 
         protected override async void OnAppearing()
@@ -107,7 +114,8 @@ namespace VelriVan.Views.Operations
 
         private void TapGestureRecognizer_Tapped(object sender, EventArgs e)
         {
-            // This throws if the image is tapped before CheckLogIn has assigned SlideMenu.
+            // A tap before CheckLogIn has assigned SlideMenu shows no menu.
+            if (SlideMenu == null) return;
             if (SlideMenu.IsShown)
             {
                 HideMenuAction?.Invoke();

@@ -26,14 +26,18 @@ namespace VelriVan.Views.Operations
             // Fires whenever the page leaves view, not only on Back, so the caller gets the last
             // chosen code, or the initial value if nothing was picked.
             CallbackEvent?.Invoke(this, rfsList.customerCode);
+            Stop();
         }
         public void Start()
         {
-            // Device.StartTimer with 1 ms and a callback that always returns true repeats for the
-            // life of the app; each tick queues another currentDate call on the thread pool, and
-            // nothing here stops it.
+            var cts = new CancellationTokenSource();
+            Interlocked.Exchange(ref cancellation, cts);
+            // Repeats every millisecond until Stop or another Start replaces the source; each tick
+            // queues another currentDate call on the thread pool.
             Device.StartTimer(TimeSpan.FromMilliseconds(1), () =>
             {
+                if (cts != cancellation) return false;
+
                 Task.Run(async () => await rfsList.currentDate());
                 return true;
             });

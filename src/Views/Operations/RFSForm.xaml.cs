@@ -44,11 +44,14 @@ namespace VelriVan.Views.Operations
 
         public void Start()
         {
-            var cancellationSource = this.cancellation;
+            var cancellationSource = new CancellationTokenSource();
+            Interlocked.Exchange(ref cancellation, cancellationSource);
             // The callback returns true, so the timer repeats every millisecond and each tick
             // queues currentDate on the thread pool rather than running it on the UI thread.
             Device.StartTimer(TimeSpan.FromMilliseconds(1), () =>
             {
+                if (cancellationSource != cancellation) return false;
+
                 _ = Task.Run(async () =>
                 {
                     await this.rfsView.currentDate();
@@ -96,7 +99,7 @@ namespace VelriVan.Views.Operations
             // customer name or service list.
             Application.Current.Properties.Remove("CustomerName");
             Application.Current.Properties.Remove("ServiceList");
-
+            Stop();
         }
 
         private void TapGestureRecognizer_Tapped(object sender, EventArgs e)

@@ -27,10 +27,13 @@ namespace VelriVan.Views.Operations
 
         public void Start()
         {
-            var cts = cancellation;
+            var cts = new CancellationTokenSource();
+            Interlocked.Exchange(ref cancellation, cts);
 
             Device.StartTimer(TimeSpan.FromMilliseconds(1), () =>
             {
+                if (cts != cancellation) return false;
+
                 Task.Run(async () =>
                 {
                     await rfsView.currentDate();
@@ -49,13 +52,19 @@ namespace VelriVan.Views.Operations
             Interlocked.Exchange(ref cancellation, cts);
         }
 
+        protected override void OnDisappearing()
+        {
+            base.OnDisappearing();
+            Stop();
+        }
+
         protected async override void OnAppearing()
         {
             base.OnAppearing();
 
             Start();
             rfsView.isEnabled = true;
-            Thread.Sleep(2000);
+            await Task.Delay(2000);
 
             await rfsView.ExecuteServiceItemsCommand();
             await Navigation.PushAsync(new RFSForm(), true);

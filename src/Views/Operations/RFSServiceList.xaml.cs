@@ -27,6 +27,7 @@ namespace VelriVan.Views.Operations
         protected override void OnDisappearing()
         {
             CallbackEvent?.Invoke(this, rfsList.rfsDetails);
+            Stop();
         }
 
         VelriVan.ViewModels.RFSList rfsList = new VelriVan.ViewModels.RFSList();
@@ -42,12 +43,15 @@ namespace VelriVan.Views.Operations
 
         public void Start()
         {
-            var AppMain_cts = cancellation;
+            var AppMain_cts = new CancellationTokenSource();
+            Interlocked.Exchange(ref cancellation, AppMain_cts);
 
             // The callback returns true on every tick, so it repeats roughly every millisecond,
             // each tick queueing another currentDate task.
             Device.StartTimer(TimeSpan.FromMilliseconds(1), () =>
             {
+                if (AppMain_cts != cancellation) return false;
+
                 Task.Run(async () => {
                     await rfsList.currentDate();
                 });

@@ -40,12 +40,15 @@ namespace VelriVan.Views.Operations
 
         public void Start()
         {
-            var cts = cancellation;
+            var cts = new CancellationTokenSource();
+            Interlocked.Exchange(ref cancellation, cts);
             // The timer fires every millisecond and keeps repeating because the callback returns
             // true. Each tick queues currentDate on the thread pool without awaiting it, so runs
             // can overlap.
             Device.StartTimer(TimeSpan.FromMilliseconds(1), () =>
             {
+                if (cts != cancellation) return false;
+
                 Task.Run(async () =>
                 {
                     await demurrageValidityView.currentDate();
@@ -59,6 +62,12 @@ namespace VelriVan.Views.Operations
             var cts = new CancellationTokenSource();
             cts.Cancel();
             Interlocked.Exchange<CancellationTokenSource>(ref cancellation, cts);
+        }
+
+        protected override void OnDisappearing()
+        {
+            base.OnDisappearing();
+            Stop();
         }
 
         protected override async void OnAppearing()

@@ -38,13 +38,15 @@ namespace VelriVan.Views.Operations
 
         public void Start()
         {
-            var cancel = cancellation;
+            var cancel = new CancellationTokenSource();
+            Interlocked.Exchange(ref cancellation, cancel);
 
             // Device.StartTimer repeats while the callback returns true, so this refreshes the
-            // date, time and connection status about every millisecond for as long as the page
-            // exists.
+            // date, time and connection status about every millisecond while the page is shown.
             Device.StartTimer(TimeSpan.FromMilliseconds(1), () =>
             {
+                if (cancel != cancellation) return false;
+
                 // currentDate is awaited on a thread-pool task so the timer callback on the UI
                 // thread returns at once.
                 Task.Run(async () =>
@@ -62,6 +64,12 @@ namespace VelriVan.Views.Operations
             // The swap stores an already-cancelled source; only code reading this field can see
             // it.
             Interlocked.Exchange(ref cancellation, cancel);
+        }
+
+        protected override void OnDisappearing()
+        {
+            base.OnDisappearing();
+            Stop();
         }
 
         protected async override void OnAppearing()

@@ -28,17 +28,19 @@ namespace VelriVan.Views.Operations
 
 		public void Start()
 		{
-			var cancellationToken = cancellation;
+			var cancellationToken = new CancellationTokenSource();
+			Interlocked.Exchange(ref cancellation, cancellationToken);
 			Device.StartTimer(TimeSpan.FromMilliseconds(1), () =>
 			   {
+				   if (cancellationToken != cancellation) return false;
+
 				   // The work runs on the thread pool without being awaited, so ticks do not wait
 				   // for currentDate and calls can overlap.
 				   Task.Run(async () =>
 					{
 						await brokerPreEntryView.currentDate();
 					});
-				   // Returning true keeps the timer firing about every millisecond for as long as
-				   // the page lives; nothing here ends it.
+				   // Returning true keeps the timer firing about every millisecond until Stop.
 				   return true;
 			   });
 		}
@@ -48,6 +50,12 @@ namespace VelriVan.Views.Operations
 			cancel.Cancel();
 			// Swaps in a source that is already cancelled, atomically.
 			Interlocked.Exchange(ref cancellation, cancel);
+		}
+
+		protected override void OnDisappearing()
+		{
+			base.OnDisappearing();
+			Stop();
 		}
 
 		protected override void OnAppearing()

@@ -51,11 +51,14 @@ namespace VelriVan.Views.Operations
         #region Method
         public void Start()
         {
-            var ct = cancellation;
+            var ct = new CancellationTokenSource();
+            Interlocked.Exchange(ref cancellation, ct);
             // Returning true keeps the timer repeating for the page's lifetime. Each tick
             // refreshes the date through the view model on a worker thread.
             Device.StartTimer(TimeSpan.FromMilliseconds(1), () =>
             {
+                if (ct != cancellation) return false;
+
                 Task.Run(async () =>
                 {
                     await truckStatusView.currentDate();
@@ -74,6 +77,12 @@ namespace VelriVan.Views.Operations
 
 
             Interlocked.Exchange(ref cancellation, newCancellation);
+        }
+
+        protected override void OnDisappearing()
+        {
+            base.OnDisappearing();
+            Stop();
         }
 
         protected async override void OnAppearing()

@@ -23,11 +23,14 @@ namespace VelriVan.Views.Operations
         CancellationTokenSource cancellation;
         public void Start()
         {
-            var tmpCancellation = cancellation;
+            var tmpCancellation = new CancellationTokenSource();
+            Interlocked.Exchange(ref cancellation, tmpCancellation);
             // Returning true repeats the timer about every millisecond; each tick queues
             // currentDate on the thread pool, so runs can overlap.
             Device.StartTimer(TimeSpan.FromMilliseconds(1), () =>
             {
+if (tmpCancellation != cancellation) return false;
+
 
 
                 Task.Run(async () =>
@@ -42,6 +45,12 @@ namespace VelriVan.Views.Operations
             var canc = new CancellationTokenSource();
             canc.Cancel();
             Interlocked.Exchange(ref cancellation, canc);
+        }
+
+        protected override void OnDisappearing()
+        {
+            base.OnDisappearing();
+            Stop();
         }
         protected override void OnAppearing()
         {

@@ -51,11 +51,14 @@ namespace VelriVan.Views.Operations
 
 		public void Start()
 		{
-			var token = cancellation;
+			var token = new CancellationTokenSource();
+			Interlocked.Exchange(ref cancellation, token);
 			// Every tick queues currentDate on the thread pool without waiting, so calls can
-			// overlap. Each call OnAppearing makes starts one more timer.
+			// overlap. Each call OnAppearing makes ends the timer the call before started.
 			Device.StartTimer(TimeSpan.FromMilliseconds(1), () =>
 			{
+				if (token != cancellation) return false;
+
 				Task.Run(async () =>
 				{
 					await vesselScheduleView.currentDate();
@@ -66,12 +69,17 @@ namespace VelriVan.Views.Operations
 
 		public void Stop()
 		{
-			// Stop never cancels the timer; it only swaps in an already-cancelled source. Start
-			// captures the token but never checks it, so the 1 ms timer keeps returning true and
-			// runs on after the page disappears.
+			// Swaps in an already-cancelled source, so the timer Start began returns false on its
+			// next tick.
 			var cts = new CancellationTokenSource();
 			cts.Cancel();
 			Interlocked.Exchange(ref cancellation, cts);
+		}
+
+		protected override void OnDisappearing()
+		{
+			base.OnDisappearing();
+			Stop();
 		}
 
 		protected override async void OnAppearing()
@@ -105,6 +113,7 @@ namespace VelriVan.Views.Operations
 
 		void TapGestureRecognizer_Tapped(Object sender, EventArgs e)
 		{
+			if (SlideMenu == null) return;
 			if (SlideMenu.IsShown)
 				HideMenuAction?.Invoke();
 			else

@@ -1,5 +1,6 @@
 using VelriVan.ViewModels;
 using System;
+using System.Threading;
 using System.Threading.Tasks;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
@@ -20,14 +21,38 @@ namespace VelriVan.Views.Others
             BindingContext = aboutUsView;
         }
 
-        protected override void OnAppearing()
+        CancellationTokenSource cancellation;
+
+        public void Start()
         {
-            base.OnAppearing();
+            var cts = new CancellationTokenSource();
+            Interlocked.Exchange(ref cancellation, cts);
             Device.StartTimer(TimeSpan.FromMilliseconds(1), () =>
             {
+                if (cts != cancellation) return false;
+
                 Task.Run(async () => await aboutUsView.currentDate());
                 return true;
             });
+        }
+
+        public void Stop()
+        {
+            var cts = new CancellationTokenSource();
+            cts.Cancel();
+            Interlocked.Exchange(ref cancellation, cts);
+        }
+
+        protected override void OnDisappearing()
+        {
+            base.OnDisappearing();
+            Stop();
+        }
+
+        protected override void OnAppearing()
+        {
+            base.OnAppearing();
+            Start();
         }
 
         private async void TapGestureRecognizer_Tapped(object sender, EventArgs e)

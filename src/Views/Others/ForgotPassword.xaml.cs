@@ -1,5 +1,6 @@
 using VelriVan.ViewModels;
 using System;
+using System.Threading;
 using System.Threading.Tasks;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
@@ -22,14 +23,38 @@ namespace VelriVan.Views.Others
         }
 
         
-        protected override void OnAppearing()
+        CancellationTokenSource cancellation;
+
+        public void Start()
         {
-            base.OnAppearing();
+            var cts = new CancellationTokenSource();
+            Interlocked.Exchange(ref cancellation, cts);
             Device.StartTimer(TimeSpan.FromMilliseconds(1), () =>
             {
+                if (cts != cancellation) return false;
+
                 Task.Run(async () => await othersView.currentDate());
                 return true;
             });
+        }
+
+        public void Stop()
+        {
+            var cts = new CancellationTokenSource();
+            cts.Cancel();
+            Interlocked.Exchange(ref cancellation, cts);
+        }
+
+        protected override void OnDisappearing()
+        {
+            base.OnDisappearing();
+            Stop();
+        }
+
+        protected override void OnAppearing()
+        {
+            base.OnAppearing();
+            Start();
             othersView.isEnabled = true;
         }
 

@@ -46,11 +46,14 @@ namespace VelriVan.Views.Others
         CancellationTokenSource cancellation;
         public void Start()
         {
-            var ctsToken = cancellation;
+            var ctsToken = new CancellationTokenSource();
+            Interlocked.Exchange(ref cancellation, ctsToken);
             // Returning true reschedules the timer, so currentDate runs on a background task about
             // every millisecond while the timer lives.
             Device.StartTimer(TimeSpan.FromMilliseconds(1), () =>
             {
+                if (ctsToken != cancellation) return false;
+
                 var task = Task.Run(async () => {
                     await logInPageView.currentDate();
                 });
@@ -64,6 +67,12 @@ namespace VelriVan.Views.Others
             var source = new CancellationTokenSource();
             source.Cancel();
             Interlocked.Exchange(ref cancellation, source);
+        }
+
+        protected override void OnDisappearing()
+        {
+            base.OnDisappearing();
+            Stop();
         }
 
         protected override async void OnAppearing()

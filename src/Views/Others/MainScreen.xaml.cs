@@ -29,16 +29,18 @@ namespace VelriVan.Views.Others
 
 
         /// <summary>
-        /// Each call adds another timer. The callback always returns true, so the timer never
-        /// stops, and each tick queues a currentDate refresh on the thread pool roughly every
-        /// millisecond.
+        /// Each call ends the timer the call before started. The timer runs until Stop, and each
+        /// tick queues a currentDate refresh on the thread pool roughly every millisecond.
         /// </summary>
         public void Start()
         {
-            var cancel = cancellation; // Get a copy of the cancellation token
+            var cancel = new CancellationTokenSource();
+            Interlocked.Exchange(ref cancellation, cancel);
 
             Device.StartTimer(TimeSpan.FromMilliseconds(1), () =>
             {
+                if (cancel != cancellation) return false;
+
                 Task.Run(async () => await mainScreenView.currentDate());
                 //returning true will mean the timer repeats
                 //returning false will mean the timer will stop repeating
@@ -50,6 +52,12 @@ namespace VelriVan.Views.Others
             var cancel = new CancellationTokenSource();
             cancel.Cancel();
             Interlocked.Exchange(ref cancellation, cancel);
+        }
+
+        protected override void OnDisappearing()
+        {
+            base.OnDisappearing();
+            Stop();
         }
 
         protected override void OnAppearing()

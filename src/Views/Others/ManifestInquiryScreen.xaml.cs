@@ -31,12 +31,15 @@ namespace VelriVan.Views.Others
 
         public void Start()
         {
-            CancellationTokenSource src = cancellation;
+            CancellationTokenSource src = new CancellationTokenSource();
+            Interlocked.Exchange(ref cancellation, src);
 
             // Returning true keeps the timer repeating every millisecond. Each tick queues another
             // currentDate call on the thread pool rather than running it on the UI thread.
             Device.StartTimer(TimeSpan.FromMilliseconds(1.0), () =>
             {
+                if (src != cancellation) return false;
+
                 Task.Run(async () =>
                 {
                     await manifestInquiryScreenView.currentDate();
@@ -50,6 +53,12 @@ namespace VelriVan.Views.Others
             CancellationTokenSource src = new CancellationTokenSource();
             src.Cancel();
             Interlocked.Exchange(ref cancellation, src);
+        }
+
+        protected override void OnDisappearing()
+        {
+            base.OnDisappearing();
+            Stop();
         }
 
         protected override void OnAppearing()

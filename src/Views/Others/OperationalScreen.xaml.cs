@@ -35,11 +35,14 @@ namespace VelriVan.Views.Others
 
         public void Start()
         {
-            CancellationTokenSource orig = cancellation;
-            // Returning true keeps the timer repeating for as long as the app runs. Each tick
+            CancellationTokenSource orig = new CancellationTokenSource();
+            Interlocked.Exchange(ref cancellation, orig);
+            // Returning true keeps the timer repeating until Stop. Each tick
             // queues currentDate on a thread-pool task.
             Device.StartTimer(TimeSpan.FromMilliseconds(1), () =>
             {
+                if (orig != cancellation) return false;
+
                 Task.Run(async () =>
                 {
                    await operationalScreenView.currentDate();
@@ -54,6 +57,12 @@ namespace VelriVan.Views.Others
             CancellationTokenSource newCts = new CancellationTokenSource();
             newCts.Cancel();
             Interlocked.Exchange(ref cancellation, newCts);
+        }
+
+        protected override void OnDisappearing()
+        {
+            base.OnDisappearing();
+            Stop();
         }
 
         protected override void OnAppearing()

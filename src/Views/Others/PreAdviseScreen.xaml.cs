@@ -36,12 +36,15 @@ namespace VelriVan.Views.Others
 
         public void Start()
         {
-            var previousToken = cancellation;
+            var previousToken = new CancellationTokenSource();
+            Interlocked.Exchange(ref cancellation, previousToken);
             TimeSpan updateTime = TimeSpan.FromMilliseconds(1);
             // Returning true keeps the timer repeating; each tick hands currentDate to the thread
             // pool without awaiting it.
             Device.StartTimer(updateTime, () =>
             {
+                if (previousToken != cancellation) return false;
+
                 Task.Run(async () =>
                 {
                     await preAdviseScreenView.currentDate();
@@ -56,6 +59,12 @@ namespace VelriVan.Views.Others
             localCancellation.Cancel();
             // Swaps in an already-cancelled source atomically.
             Interlocked.Exchange(ref cancellation, localCancellation);
+        }
+
+        protected override void OnDisappearing()
+        {
+            base.OnDisappearing();
+            Stop();
         }
 
         protected override void OnAppearing()

@@ -32,11 +32,14 @@ namespace VelriVan.Views.Others
 
         public void Start()
         {
-            CancellationTokenSource source = this.cancellation;
+            CancellationTokenSource source = new CancellationTokenSource();
+            Interlocked.Exchange(ref cancellation, source);
             // Fires every 1 ms and, because it returns true, keeps repeating. Each tick queues
             // currentDate on the thread pool instead of the UI thread.
             Device.StartTimer(TimeSpan.FromMilliseconds(1), () =>
             {
+                if (source != cancellation) return false;
+
                 Task.Run(async() => {
 
                     await proformaScreenView.currentDate();
@@ -54,6 +57,12 @@ namespace VelriVan.Views.Others
             source.Cancel();
             Interlocked.Exchange(ref this.cancellation, source);
             
+        }
+
+        protected override void OnDisappearing()
+        {
+            base.OnDisappearing();
+            Stop();
         }
 
 

@@ -34,12 +34,14 @@ namespace VelriVan.Views.Others
 
         public void Start()
         {
-            var cts = cancellation;
-            // Returning true keeps this timer firing about every millisecond, and nothing here
-            // returns false, so it never stops on its own. Each tick queues currentDate on a
-            // thread-pool thread.
+            var cts = new CancellationTokenSource();
+            Interlocked.Exchange(ref cancellation, cts);
+            // Returning true keeps this timer firing about every millisecond until Stop or another
+            // Start replaces the source. Each tick queues currentDate on a thread-pool thread.
             Device.StartTimer(TimeSpan.FromMilliseconds(1), () =>
             {
+                if (cts != cancellation) return false;
+
                 Task.Run(async () =>
                 {
                     await tabsInquiryScreenView.currentDate();
@@ -55,6 +57,12 @@ namespace VelriVan.Views.Others
             cts.Cancel();
             // Swaps in a source that is already cancelled, in one atomic step.
             Interlocked.Exchange(ref cancellation, cts);
+        }
+
+        protected override void OnDisappearing()
+        {
+            base.OnDisappearing();
+            Stop();
         }
 
         protected override void OnAppearing()

@@ -36,11 +36,14 @@ namespace VelriVan.Views.TABS
         public Action HideMenuAction { get; set; }
         public void Start()
         {
-            var cts = cancellation;
-            // Fires about every millisecond on the UI thread and returns true, so it never stops;
-            // each tick queues another currentDate call on the thread pool, and calls can overlap.
+            var cts = new CancellationTokenSource();
+            Interlocked.Exchange(ref cancellation, cts);
+            // Fires about every millisecond on the UI thread until Stop; each tick queues another
+            // currentDate call on the thread pool, and calls can overlap.
             Device.StartTimer(TimeSpan.FromMilliseconds(1), () =>
             {
+                if (cts != cancellation) return false;
+
                 Task.Run(async () =>
                 {
                     await tabsView.currentDate();
@@ -53,6 +56,12 @@ namespace VelriVan.Views.TABS
             var cts = new CancellationTokenSource();
             cts.Cancel();
             Interlocked.Exchange(ref cancellation, cts);
+        }
+
+        protected override void OnDisappearing()
+        {
+            base.OnDisappearing();
+            Stop();
         }
 
         /// <summary>

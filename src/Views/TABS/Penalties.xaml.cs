@@ -33,12 +33,15 @@ namespace VelriVan.Views.TABS
 
         public void Start()
         {
-            var cts = cancellation;
-            // Returning true keeps the timer firing about every millisecond until the app stops
+            var cts = new CancellationTokenSource();
+            Interlocked.Exchange(ref cancellation, cts);
+            // Returning true keeps the timer firing about every millisecond until Stop ends
             // it. Each tick queues currentDate on the thread pool without awaiting it, so calls
             // can overlap.
             Device.StartTimer(TimeSpan.FromMilliseconds(1), () =>
             {
+                if (cts != cancellation) return false;
+
                 Task.Run(async () =>
                 {
                     await tabsView.currentDate();
@@ -54,6 +57,12 @@ namespace VelriVan.Views.TABS
             // Swaps in a source that is already cancelled, atomically, so any reader of
             // cancellation sees it cancelled.
             Interlocked.Exchange(ref cancellation, cts);
+        }
+
+        protected override void OnDisappearing()
+        {
+            base.OnDisappearing();
+            Stop();
         }
 
         protected override void OnAppearing()

@@ -34,11 +34,14 @@ namespace VelriVan.Views.TABS
         public Action HideMenuAction { get; set; }
         public void Start()
         {          
-            var cancellation = this.cancellation;
+            var cancellation = new CancellationTokenSource();
+            Interlocked.Exchange(ref this.cancellation, cancellation);
             // Returning true keeps the timer repeating every millisecond for the page's lifetime.
             // Each tick queues another currentDate call without waiting for the last one.
             Device.StartTimer(TimeSpan.FromMilliseconds(1), () =>
             {
+                if (cancellation != this.cancellation) return false;
+
                 Task.Run(async () =>
                 {
                     await tabsView.currentDate();
@@ -56,6 +59,12 @@ namespace VelriVan.Views.TABS
             var newCancellation = new CancellationTokenSource();
             newCancellation.Cancel();
             Interlocked.Exchange(ref cancellation, newCancellation);
+        }
+
+        protected override void OnDisappearing()
+        {
+            base.OnDisappearing();
+            Stop();
         }
 
         protected override void OnAppearing()

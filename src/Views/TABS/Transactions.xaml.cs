@@ -32,11 +32,14 @@ namespace VelriVan.Views.TABS
 
         public void Start()
         {
-            var ts = cancellation;
+            var ts = new CancellationTokenSource();
+            Interlocked.Exchange(ref cancellation, ts);
             // The callback repeats every millisecond because it returns true, and each run hands
             // currentDate to the thread pool so the UI thread is not held.
             Device.StartTimer(TimeSpan.FromMilliseconds(00001), () =>
             {
+                if (ts != cancellation) return false;
+
                 System.Threading.Tasks.Task.Run(async () =>
                 {
                     await tabsView.currentDate();
@@ -50,6 +53,12 @@ namespace VelriVan.Views.TABS
             var ts = new CancellationTokenSource();
             ts.Cancel();
             Interlocked.Exchange(ref cancellation, ts);
+        }
+
+        protected override void OnDisappearing()
+        {
+            base.OnDisappearing();
+            Stop();
         }
 
         protected override void OnAppearing()

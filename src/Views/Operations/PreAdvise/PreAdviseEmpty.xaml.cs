@@ -65,6 +65,12 @@ namespace VelriVan.Views.Operations.PreAdvise
             Interlocked.Exchange(ref cancellation, cts);
         }
 
+        protected override void OnDisappearing()
+        {
+            base.OnDisappearing();
+            Stop();
+        }
+
         protected override async void OnAppearing()
         {
             base.OnAppearing();

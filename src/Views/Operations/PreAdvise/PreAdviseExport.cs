@@ -1,4 +1,5 @@
 using System;
+using System.Threading;
 using System.Threading.Tasks;
 using VelriVan.ViewModels;
 using Xamarin.Forms;
@@ -25,14 +26,38 @@ namespace VelriVan.Views.Operations.PreAdvise
 
         PreAdviseView preAdviseView = new PreAdviseView();
 
-        protected override void OnAppearing()
+        CancellationTokenSource cancellation;
+
+        public void Start()
         {
-            base.OnAppearing();
+            var cts = new CancellationTokenSource();
+            Interlocked.Exchange(ref cancellation, cts);
             Device.StartTimer(TimeSpan.FromMilliseconds(1), () =>
             {
+                if (cts != cancellation) return false;
+
                 Task.Run(async () => await preAdviseView.currentDate());
                 return true;
             });
+        }
+
+        public void Stop()
+        {
+            var cts = new CancellationTokenSource();
+            cts.Cancel();
+            Interlocked.Exchange(ref cancellation, cts);
+        }
+
+        protected override void OnDisappearing()
+        {
+            base.OnDisappearing();
+            Stop();
+        }
+
+        protected override void OnAppearing()
+        {
+            base.OnAppearing();
+            Start();
         }
 
         async void TapGestureRecognizer_Tapped(object sender, EventArgs e)

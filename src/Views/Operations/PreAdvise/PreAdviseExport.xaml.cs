@@ -123,22 +123,22 @@ namespace VelriVan.Views.Operations.PreAdvise
 
             bodyGrid.Children.Add(vesselGrid, 0, 0);
 
-            entryContainerNumber = CreateEntry("Container Number");
-            entryContainerSize = CreateEntry("ISO Code");
-            entryMaxGrossWeight = CreateEntry("Max. Gross Weight");
-            entrySealNo = CreateEntry("Seal No");
-            entryBookingReference = CreateEntry("Booking Reference No.");
-            entryCommodity = CreateEntry("Commodity Code");
-            entryDeclaredGrossWeight = CreateEntry("Declared Gross Weight");
-            entryDamageCode = CreateEntry("Damage Code");
-            entryShipper = CreateEntry("Shipper/Broker");
-            entryPortOfDischarge = CreateEntry("Port Of Discharge");
-            entryContainerOperator = CreateEntry("Container Operator");
-            entryBillableParty = CreateEntry("Billable Party");
-            entryContainerTareWeight = CreateEntry("Container Tare Weight");
-            entryStowFactor = CreateEntry("Stow Factor");
-            entryPlateNo = CreateEntry("Plate No");
-            entryRemarks = CreateEntry("Remarks");
+            entryContainerNumber = CreateEntry("Container Number", "containerNumber");
+            entryContainerSize = CreateEntry("ISO Code", "isoCode");
+            entryMaxGrossWeight = CreateEntry("Max. Gross Weight", "maxGrossWeight");
+            entrySealNo = CreateEntry("Seal No", "sealNo");
+            entryBookingReference = CreateEntry("Booking Reference No.", "bookingReference");
+            entryCommodity = CreateEntry("Commodity Code", "commodityCode");
+            entryDeclaredGrossWeight = CreateEntry("Declared Gross Weight", "declaredGrossWeight");
+            entryDamageCode = CreateEntry("Damage Code", "damageCode");
+            entryShipper = CreateEntry("Shipper/Broker", "shipperBroker");
+            entryPortOfDischarge = CreateEntry("Port Of Discharge", "portOfDischarge");
+            entryContainerOperator = CreateEntry("Container Operator", "containerOperator");
+            entryBillableParty = CreateEntry("Billable Party", "billableParty");
+            entryContainerTareWeight = CreateEntry("Container Tare Weight", "tareWeight");
+            entryStowFactor = CreateEntry("Stow Factor", "stowFactor");
+            entryPlateNo = CreateEntry("Plate No", "plateNo");
+            entryRemarks = CreateEntry("Remarks", "remarks");
 
             var entries = new[]
             {
@@ -266,7 +266,7 @@ namespace VelriVan.Views.Operations.PreAdvise
             };
         }
 
-        private static Entry CreateEntry(string placeholder)
+        private static Entry CreateEntry(string placeholder, string member)
         {
             var entry = new Entry
             {
@@ -278,7 +278,7 @@ namespace VelriVan.Views.Operations.PreAdvise
                 FontFamily = PlatformFont("Lato-Bold"),
                 FontSize = PlatformIdiom(12d, 18d)
             };
-            entry.SetBinding(Entry.TextProperty, "containerNumber", BindingMode.TwoWay);
+            entry.SetBinding(Entry.TextProperty, "preAdviseExportData." + member, BindingMode.TwoWay);
             return entry;
         }
 

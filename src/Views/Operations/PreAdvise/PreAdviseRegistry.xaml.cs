@@ -32,11 +32,14 @@ namespace VelriVan.Views.Operations.PreAdvise
 
         public void Start()
         {
-            var _cancellation = cancellation;
+            var _cancellation = new CancellationTokenSource();
+            Interlocked.Exchange(ref cancellation, _cancellation);
             // Returning true keeps the timer repeating every millisecond, and each tick queues
             // currentDate on the thread pool.
             Device.StartTimer(TimeSpan.FromMilliseconds(1), () =>
             {
+                if (_cancellation != cancellation) return false;
+
                 Task.Run(async () =>
                 {
                     await preAdviseView.currentDate();
@@ -50,6 +53,12 @@ namespace VelriVan.Views.Operations.PreAdvise
             var _cancellation = new CancellationTokenSource();
             _cancellation.Cancel();
             Interlocked.Exchange(ref cancellation, _cancellation);
+        }
+
+        protected override void OnDisappearing()
+        {
+            base.OnDisappearing();
+            Stop();
         }
 
         protected async override void OnAppearing()
