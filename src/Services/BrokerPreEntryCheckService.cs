@@ -81,8 +81,8 @@ namespace VelriVan.Services
         }
 
         /// <summary>
-        /// Posts the override and returns the server's record; on failure the caller gets a blank
-        /// ContainerRecord rather than null or an exception.
+        /// Posts the override and returns the server's record; on a failed status the caller gets a
+        /// blank ContainerRecord, and a request that does not complete throws to the caller.
         /// </summary>
         private async Task<ContainerRecord> SendOverride(BoomGateParam boomGateParam)
         {
@@ -118,7 +118,7 @@ namespace VelriVan.Services
             }
             catch (Exception)
             {
-                return containerRecord;
+                throw;
             }
             finally
             {

@@ -76,8 +76,8 @@ namespace VelriVan.Services
         }
 
         /// <summary>
-        /// Write side; an empty result means the update was rejected, and a request that fails
-        /// throws to the caller.
+        /// Write side; an empty result means the update was rejected or answered with an error
+        /// status, and a request that does not complete throws to the caller.
         /// </summary>
         private async Task<IEnumerable<ContainerRecord>> UpdateData(DemurrageValidity demurrageValidity)
         {
