@@ -131,8 +131,8 @@ namespace VelriVan.ViewModels
             try
             {
                 ContainerRecordParams containerRecordParams = new ContainerRecordParams();
-                // Throws on a null containerNumber; the catch shows an alert, and the result area is
-                // shown.
+                // Throws on a null containerNumber; the catch shows an alert, and the result area
+                // is shown.
                 containerRecordParams.CN = containerNumber.ToUpper();
                 // History index "0" with pointer "L" asks for the current record, matching the
                 // defaults the inquiry screen starts from.
@@ -147,7 +147,8 @@ namespace VelriVan.ViewModels
                 Device.BeginInvokeOnMainThread(() => UserDialogs.Instance.ShowLoading($"Searching for Container Number {containerNumber} ..", MaskType.Black));
 
                 // The ContinueWith closes the loading dialog even if the service call faults,
-                // because the continuation runs on any outcome, then passes the fault on to the catch.
+                // because the continuation runs on any outcome; it then passes the fault on to
+                // the catch.
                 await Task.Run(async () =>
                 {
                     var items = await brokerPreEntryCheck.GetSearchItemsAsync(containerRecordParams);

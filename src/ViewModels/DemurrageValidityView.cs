@@ -118,7 +118,11 @@ namespace VelriVan.ViewModels
                             }
                         }
                     }
-                }).ContinueWith((result) => { Device.BeginInvokeOnMainThread(() => { UserDialogs.Instance.HideLoading(); }); result.GetAwaiter().GetResult(); });
+                }).ContinueWith((result) =>
+                {
+                    Device.BeginInvokeOnMainThread(() => { UserDialogs.Instance.HideLoading(); });
+                    result.GetAwaiter().GetResult();
+                });
 
 
             }
@@ -179,7 +183,11 @@ namespace VelriVan.ViewModels
                                 }
                             }
                         }
-                    }).ContinueWith((result) => { Device.BeginInvokeOnMainThread(() => { UserDialogs.Instance.HideLoading(); }); result.GetAwaiter().GetResult(); });
+                    }).ContinueWith((result) =>
+                    {
+                        Device.BeginInvokeOnMainThread(() => { UserDialogs.Instance.HideLoading(); });
+                        result.GetAwaiter().GetResult();
+                    });
                 }
             }
             catch (Exception ex)

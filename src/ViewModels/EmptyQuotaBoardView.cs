@@ -59,7 +59,11 @@ namespace VelriVan.ViewModels
                     // once through the property setter.
                     emptyQuotas = new ObservableCollection<EmptyQuota>(items);
 
-                }).ContinueWith((result) => { Device.BeginInvokeOnMainThread(() => { UserDialogs.Instance.HideLoading(); }); result.GetAwaiter().GetResult(); });
+                }).ContinueWith((result) =>
+                {
+                    Device.BeginInvokeOnMainThread(() => { UserDialogs.Instance.HideLoading(); });
+                    result.GetAwaiter().GetResult();
+                });
 
             }
             catch (Exception ex)

@@ -61,8 +61,8 @@ namespace VelriVan.ViewModels
                 }
 
                 // Not awaited, because constructors cannot be async; the header arrives later
-                // through invoiceHeader change notification, and errors are shown as an alert by the
-                // method.
+                // through invoiceHeader change notification, and the method shows errors as an
+                // alert.
                 ExecuteSearchItemsCommand();
             }
         }
@@ -93,7 +93,11 @@ namespace VelriVan.ViewModels
                     // Replaces the header object as a whole, so bindings see one property change.
                     invoiceHeader = items;
 
-                }).ContinueWith((result) => { Device.BeginInvokeOnMainThread(() => { UserDialogs.Instance.HideLoading(); }); result.GetAwaiter().GetResult(); });
+                }).ContinueWith((result) =>
+                {
+                    Device.BeginInvokeOnMainThread(() => { UserDialogs.Instance.HideLoading(); });
+                    result.GetAwaiter().GetResult();
+                });
             }
             catch (Exception ex)
             {

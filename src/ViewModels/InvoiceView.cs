@@ -85,7 +85,11 @@ namespace VelriVan.ViewModels
                 {
                     var items = await invoiceNumberData.GetSearchItemsAsync(billingParameters);
                     invoiceNumbers = new ObservableCollection<InvoiceNumber>(items);
-                }).ContinueWith((result) => { Device.BeginInvokeOnMainThread(() => { UserDialogs.Instance.HideLoading(); }); result.GetAwaiter().GetResult(); });
+                }).ContinueWith((result) =>
+                {
+                    Device.BeginInvokeOnMainThread(() => { UserDialogs.Instance.HideLoading(); });
+                    result.GetAwaiter().GetResult();
+                });
             }
             catch (Exception ex)
             {

@@ -114,7 +114,11 @@ namespace VelriVan.ViewModels
                         isValid = false;
                     }
 
-                }).ContinueWith((result) => { Device.BeginInvokeOnMainThread(() => { UserDialogs.Instance.HideLoading(); }); result.GetAwaiter().GetResult(); });
+                }).ContinueWith((result) =>
+                {
+                    Device.BeginInvokeOnMainThread(() => { UserDialogs.Instance.HideLoading(); });
+                    result.GetAwaiter().GetResult();
+                });
 
                 // Read after Task.Run has been awaited, so it holds the value set inside the
                 // background work.

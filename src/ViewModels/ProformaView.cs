@@ -134,7 +134,11 @@ namespace VelriVan.ViewModels
                                 "BOC Status", reefer.BOCStatus, reefer.grossAmount, reefer.vatAmount, reefer.invAmount);
                             break;
                     }
-                }).ContinueWith((result) => { Device.BeginInvokeOnMainThread(() => { UserDialogs.Instance.HideLoading(); }); result.GetAwaiter().GetResult(); });
+                }).ContinueWith((result) =>
+                {
+                    Device.BeginInvokeOnMainThread(() => { UserDialogs.Instance.HideLoading(); });
+                    result.GetAwaiter().GetResult();
+                });
             }
             catch (Exception ex)
             {
