@@ -56,7 +56,7 @@ namespace VelriVan
         {
             // ClassId is bound to each menu item's menuTitle, so the case labels below must match
             // those titles exactly. A title with no matching case does nothing.
-            string moduleName = (sender as Frame).ClassId.ToString();
+            string moduleName = (sender as Frame).ClassId;
             switch (moduleName)
             {
                 case "Container Inquiry":

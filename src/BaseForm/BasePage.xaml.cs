@@ -22,18 +22,18 @@ namespace VelriVan.BaseForm
             NavigationPage.SetHasBackButton(this, false);
             NavigationPage.SetHasNavigationBar(this, false);
 
-            BindingContext = (baseView = new BaseView());
+            BindingContext = baseView;
         }
 
         public void Start()
         {
-            var previousCancellation = new CancellationTokenSource();
-            Interlocked.Exchange(ref cancellation, previousCancellation);
+            var cts = new CancellationTokenSource();
+            Interlocked.Exchange(ref cancellation, cts);
             Device.StartTimer(TimeSpan.FromMilliseconds(1), () =>
             {
                 // Ends the timer on the first tick after Stop or another Start replaces the source;
                 // only the reference is compared, never the token.
-                if (cancellation != previousCancellation)
+                if (cancellation != cts)
                     return false;
 
                 // Queued without waiting, so with a 1 ms period these calls can overlap.
@@ -45,9 +45,9 @@ namespace VelriVan.BaseForm
         public void Stop()
         {
             // Swapping in any new source stops every timer started before this call.
-            var previousCancellation = new CancellationTokenSource();
-            previousCancellation.Cancel();
-            Interlocked.Exchange(ref cancellation, previousCancellation);
+            var cts = new CancellationTokenSource();
+            cts.Cancel();
+            Interlocked.Exchange(ref cancellation, cts);
         }
 
         protected override void OnDisappearing()

@@ -8,7 +8,7 @@ namespace VelriVan.Models
         public string ThresholdLock { get; set; }
         public string Variance { get; set; }
         public string VarianceDouble { get; set; }
-        public Color oColor { get; set; }
-        public Color tColor { get; set; }
+        public Color varianceColor { get; set; }
+        public Color varianceDoubleColor { get; set; }
     }
 }

@@ -65,7 +65,7 @@ namespace VelriVan.Services
                 if (response.IsSuccessStatusCode)
                 {
                     string result = await response.Content.ReadAsStringAsync();
-                    containerRecords = Newtonsoft.Json.JsonConvert.DeserializeObject<List<ContainerRecord>>(result, settings);
+                    containerRecords = JsonConvert.DeserializeObject<List<ContainerRecord>>(result, settings);
                 }
 
                 return containerRecords;
@@ -104,14 +104,14 @@ namespace VelriVan.Services
 
                 // Null properties of the parameter object are left out of the JSON body because
                 // NullValueHandling is Ignore.
-                var content = new StringContent(JsonConvert.SerializeObject(boomGateParam, settings).ToString(), Encoding.UTF8, "application/json");
+                var content = new StringContent(JsonConvert.SerializeObject(boomGateParam, settings), Encoding.UTF8, "application/json");
                 content.Headers.ContentType = new MediaTypeHeaderValue("application/json");
 
                 HttpResponseMessage response = await httpClient.PostAsync(new Uri(RestUrl), content).ConfigureAwait(false);
                 if (response.IsSuccessStatusCode)
                 {
                     string result = await response.Content.ReadAsStringAsync();
-                    containerRecord = Newtonsoft.Json.JsonConvert.DeserializeObject<ContainerRecord>(result, settings);
+                    containerRecord = JsonConvert.DeserializeObject<ContainerRecord>(result, settings);
                 }
 
                 return containerRecord;
@@ -148,14 +148,14 @@ namespace VelriVan.Services
                     DateFormatString = "MMM dd, yyyy hh:mm:ss tt"
                 };
 
-                var content = new StringContent(JsonConvert.SerializeObject(containerRecordParams, settings).ToString(), Encoding.UTF8, "application/json");
+                var content = new StringContent(JsonConvert.SerializeObject(containerRecordParams, settings), Encoding.UTF8, "application/json");
                 content.Headers.ContentType = new MediaTypeHeaderValue("application/json");
 
                 HttpResponseMessage response = await httpClient.PostAsync(new Uri(RestUrl), content).ConfigureAwait(false);
                 if (response.IsSuccessStatusCode)
                 {
                     string result = await response.Content.ReadAsStringAsync();
-                    containerRecord = Newtonsoft.Json.JsonConvert.DeserializeObject<ContainerRecord>(result, settings);
+                    containerRecord = JsonConvert.DeserializeObject<ContainerRecord>(result, settings);
                 }
 
                 // Runs even after a non-success status, where DataValue on the blank record may be

@@ -48,14 +48,14 @@ namespace VelriVan.Services
                     DateFormatString = "MMM dd, yyyy hh:mm:ss tt"
                 };
 
-                var content = new StringContent(JsonConvert.SerializeObject(containerRecordParams, settings).ToString(), Encoding.UTF8, "application/json");
+                var content = new StringContent(JsonConvert.SerializeObject(containerRecordParams, settings), Encoding.UTF8, "application/json");
                 content.Headers.ContentType = new MediaTypeHeaderValue("application/json");
 
                 HttpResponseMessage response = await httpClient.PostAsync(new Uri(RestUrl), content).ConfigureAwait(false);
                 if (response.IsSuccessStatusCode)
                 {
                     string result = await response.Content.ReadAsStringAsync();
-                    containerRecords = Newtonsoft.Json.JsonConvert.DeserializeObject<List<ContainerRecord>>(result, settings);
+                    containerRecords = JsonConvert.DeserializeObject<List<ContainerRecord>>(result, settings);
                 }
 
                 // Only the first row whose ColumnValue is exactly "Remarks" is reformatted; other

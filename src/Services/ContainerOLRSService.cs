@@ -49,14 +49,14 @@ namespace VelriVan.Services
 
                 // Serialized with the same settings as the read, so dates use the "MMM dd, yyyy
                 // hh:mm:ss tt" pattern, with hh as a 12-hour clock and tt as AM/PM.
-                var content = new StringContent(JsonConvert.SerializeObject(billingParameters, settings).ToString(), Encoding.UTF8, "application/json");
+                var content = new StringContent(JsonConvert.SerializeObject(billingParameters, settings), Encoding.UTF8, "application/json");
                 content.Headers.ContentType = new MediaTypeHeaderValue("application/json");
 
                 HttpResponseMessage response = await httpClient.PostAsync(new Uri(RestUrl), content).ConfigureAwait(false);
                 if (response.IsSuccessStatusCode)
                 {
                     string result = await response.Content.ReadAsStringAsync();
-                    containerOLRS = Newtonsoft.Json.JsonConvert.DeserializeObject<List<ContainerOLRS>>(result, settings);
+                    containerOLRS = JsonConvert.DeserializeObject<List<ContainerOLRS>>(result, settings);
                 }
 
                 return containerOLRS;

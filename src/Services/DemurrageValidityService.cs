@@ -53,14 +53,14 @@ namespace VelriVan.Services
                     DateFormatString = "MMM dd, yyyy hh:mm:ss tt"
                 };
 
-                var content = new StringContent(JsonConvert.SerializeObject(containerRecordParams, settings).ToString(), Encoding.UTF8, "application/json");
+                var content = new StringContent(JsonConvert.SerializeObject(containerRecordParams, settings), Encoding.UTF8, "application/json");
                 content.Headers.ContentType = new MediaTypeHeaderValue("application/json");
 
                 HttpResponseMessage response = await httpClient.PostAsync(new Uri(RestUrl), content).ConfigureAwait(false);
                 if (response.IsSuccessStatusCode)
                 {
                     string result = await response.Content.ReadAsStringAsync();
-                    containerRecords = Newtonsoft.Json.JsonConvert.DeserializeObject<List<ContainerRecord>>(result, settings);
+                    containerRecords = JsonConvert.DeserializeObject<List<ContainerRecord>>(result, settings);
                 }
 
                 return containerRecords;
@@ -99,7 +99,7 @@ namespace VelriVan.Services
 
                 // The whole DemurrageValidity object is sent; properties left null are dropped
                 // from the body rather than sent as null.
-                var content = new StringContent(JsonConvert.SerializeObject(demurrageValidity, settings).ToString(), Encoding.UTF8, "application/json");
+                var content = new StringContent(JsonConvert.SerializeObject(demurrageValidity, settings), Encoding.UTF8, "application/json");
                 content.Headers.ContentType = new MediaTypeHeaderValue("application/json");
 
                 // A non-success status is not raised as an error, so a failed update looks the
@@ -108,7 +108,7 @@ namespace VelriVan.Services
                 if (response.IsSuccessStatusCode)
                 {
                     string result = await response.Content.ReadAsStringAsync();
-                    containerRecords = Newtonsoft.Json.JsonConvert.DeserializeObject<List<ContainerRecord>>(result, settings);
+                    containerRecords = JsonConvert.DeserializeObject<List<ContainerRecord>>(result, settings);
                 }
 
                 return containerRecords;

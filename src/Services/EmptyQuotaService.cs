@@ -26,8 +26,8 @@ namespace VelriVan.Services
         }
 
         /// <summary>
-        /// oColor follows Variance and tColor follows VarianceDouble; a threshold lock turns both
-        /// red regardless of variance.
+        /// varianceColor follows Variance and varianceDoubleColor follows VarianceDouble; a
+        /// threshold lock turns both red regardless of variance.
         /// </summary>
         private async Task<IEnumerable<EmptyQuota>> LoadData()
         {
@@ -51,7 +51,7 @@ namespace VelriVan.Services
                 if (response.IsSuccessStatusCode)
                 {
                     string result = await response.Content.ReadAsStringAsync();
-                    emptyQuotas = Newtonsoft.Json.JsonConvert.DeserializeObject<List<EmptyQuota>>(result, settings);
+                    emptyQuotas = JsonConvert.DeserializeObject<List<EmptyQuota>>(result, settings);
                 }
 
                 // Also runs when the request failed, over the empty list, so nothing is coloured.
@@ -61,8 +61,8 @@ namespace VelriVan.Services
                     // and every later quota left uncoloured.
                     if(emptyQuota.ThresholdLock.Trim() == "Y")
                     {
-                        emptyQuota.oColor = Color.Red;
-                        emptyQuota.tColor = Color.Red;
+                        emptyQuota.varianceColor = Color.Red;
+                        emptyQuota.varianceDoubleColor = Color.Red;
                     }
                     else
                     {
@@ -71,30 +71,30 @@ namespace VelriVan.Services
                         // 20 yellow, above 20 green, e.g. 15 is yellow and 21 green.
                         if(Convert.ToInt16(emptyQuota.Variance) <= 0)
                         {
-                            emptyQuota.oColor = Color.Red;
+                            emptyQuota.varianceColor = Color.Red;
                         }
                         else if (Convert.ToInt16(emptyQuota.Variance) <= 20)
                         {
-                            emptyQuota.oColor = Color.Yellow;
+                            emptyQuota.varianceColor = Color.Yellow;
                         }
                         else
                         {
-                            emptyQuota.oColor = Color.Green;
+                            emptyQuota.varianceColor = Color.Green;
                         }
 
                         // Same bands as Variance, so a quota can show two different colours, e.g.
                         // Variance 25 green with VarianceDouble 5 yellow.
                         if(Convert.ToInt16(emptyQuota.VarianceDouble) <= 0)
                         {
-                            emptyQuota.tColor = Color.Red;
+                            emptyQuota.varianceDoubleColor = Color.Red;
                         }
                         else if (Convert.ToInt16(emptyQuota.VarianceDouble) <= 20)
                         {
-                            emptyQuota.tColor = Color.Yellow;
+                            emptyQuota.varianceDoubleColor = Color.Yellow;
                         }
                         else
                         {
-                            emptyQuota.tColor = Color.Green;
+                            emptyQuota.varianceDoubleColor = Color.Green;
                         }
                     }
                 }

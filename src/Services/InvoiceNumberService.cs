@@ -72,7 +72,7 @@ namespace VelriVan.Services
                     DateFormatString = "MMM dd, yyyy hh:mm:ss tt"
                 };
 
-                var jsonData = JsonConvert.SerializeObject(billingParameters, settings).ToString();
+                var jsonData = JsonConvert.SerializeObject(billingParameters, settings);
                 var content = new StringContent(jsonData, Encoding.UTF8, "application/json");
                 content.Headers.ContentType = new MediaTypeHeaderValue("application/json");
 
@@ -122,7 +122,7 @@ namespace VelriVan.Services
                     DateFormatString = "MMM dd, yyyy hh:mm:ss tt"
                 };
 
-                var jsonData = JsonConvert.SerializeObject(billingParameters, settings).ToString();
+                var jsonData = JsonConvert.SerializeObject(billingParameters, settings);
                 var content = new StringContent(jsonData, Encoding.UTF8, "application/json");
                 content.Headers.ContentType = new MediaTypeHeaderValue("application/json");
 
@@ -169,7 +169,7 @@ namespace VelriVan.Services
                     DateFormatString = "MMM dd, yyyy hh:mm:ss tt"
                 };
 
-                var jsonData = JsonConvert.SerializeObject(billingParameters, settings).ToString();
+                var jsonData = JsonConvert.SerializeObject(billingParameters, settings);
                 var content = new StringContent(jsonData, Encoding.UTF8, "application/json");
                 content.Headers.ContentType = new MediaTypeHeaderValue("application/json");
 
@@ -211,7 +211,7 @@ namespace VelriVan.Services
                     DateFormatString = "MMM dd, yyyy hh:mm:ss tt"
                 };
 
-                var jsonData = JsonConvert.SerializeObject(billingParameters, settings).ToString();
+                var jsonData = JsonConvert.SerializeObject(billingParameters, settings);
                 var content = new StringContent(jsonData, Encoding.UTF8, "application/json");
                 content.Headers.ContentType = new MediaTypeHeaderValue("application/json");
 
@@ -252,7 +252,7 @@ namespace VelriVan.Services
                     DateFormatString = "MMM dd, yyyy hh:mm:ss tt"
                 };
 
-                var jsonData = JsonConvert.SerializeObject(billingParameters, settings).ToString();
+                var jsonData = JsonConvert.SerializeObject(billingParameters, settings);
                 var content = new StringContent(jsonData, Encoding.UTF8, "application/json");
                 content.Headers.ContentType = new MediaTypeHeaderValue("application/json");
 

@@ -58,7 +58,7 @@ namespace VelriVan.Services
                     DateFormatString = "MMM dd, yyyy hh:mm:ss tt"
                 };
 
-                var jsonData = JsonConvert.SerializeObject(userInformation, settings).ToString();
+                var jsonData = JsonConvert.SerializeObject(userInformation, settings);
                 var content = new StringContent(jsonData, Encoding.UTF8, "application/json");
                 content.Headers.ContentType = new MediaTypeHeaderValue("application/json");
 
@@ -102,7 +102,7 @@ namespace VelriVan.Services
                     DateFormatString = "MMM dd, yyyy hh:mm:ss tt"
                 };
 
-                var jsonData = JsonConvert.SerializeObject(emailSender, settings).ToString();
+                var jsonData = JsonConvert.SerializeObject(emailSender, settings);
                 var content = new StringContent(jsonData, Encoding.UTF8, "application/json");
                 content.Headers.ContentType = new MediaTypeHeaderValue("application/json");
 
@@ -146,7 +146,7 @@ namespace VelriVan.Services
                     DateFormatString = "MMM dd, yyyy hh:mm:ss tt"
                 };
 
-                var jsonData = JsonConvert.SerializeObject(emailSender, settings).ToString();
+                var jsonData = JsonConvert.SerializeObject(emailSender, settings);
                 var content = new StringContent(jsonData, Encoding.UTF8, "application/json");
                 content.Headers.ContentType = new MediaTypeHeaderValue("application/json");
 
