@@ -10,13 +10,13 @@ namespace VelriVan.ViewModels
     /// </summary>
     public class AboutUsView : BaseView
     {
-        public ObservableCollection<PRIRETIAMenu> renreMexs { get; set; }
+        public ObservableCollection<PRIRETIAMenu> prireTiaMenus { get; set; }
 
         public AboutUsView()
         {
             // Each entry becomes one paragraph in the list, and order here is display order. Only
             // menuDescription is set, so bindings to other PRIRETIAMenu members show their defaults.
-            renreMexs = new ObservableCollection<PRIRETIAMenu>()
+            prireTiaMenus = new ObservableCollection<PRIRETIAMenu>()
             {
                 new PRIRETIAMenu { menuDescription = "Bayside Terminals Inc. (BTI) is a stock exchange-listed port operator, developer and investor." },
                 new PRIRETIAMenu { menuDescription = "We operate the North Harbor, the Port of Eastbay, Eastbay Container Terminal and off-dock yards in Riverside and Hillcrest." },

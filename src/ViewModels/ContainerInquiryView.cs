@@ -65,8 +65,8 @@ namespace VelriVan.ViewModels
         }
 
         /// <summary>
-        /// History index kept as a string; "0" is the latest entry and larger numbers go further
-        /// back, as Next adds 1 and Previous subtracts 1.
+        /// History index kept as a string; "0" is the oldest entry and larger numbers are later
+        /// ones, as Next adds 1 and Previous subtracts 1.
         /// </summary>
         private string _containerHis = "0";
         public string containerHis
@@ -79,21 +79,21 @@ namespace VelriVan.ViewModels
         /// Remembers the highest index reported on the first search of this container; empty means
         /// not yet known.
         /// </summary>
-        private string _containerTempHis = "";
-        public string containerTempHis
+        private string _lastContainerHis = "";
+        public string lastContainerHis
         {
-            get { return _containerTempHis; }
-            set { SetProperty(ref _containerTempHis, value); }
+            get { return _lastContainerHis; }
+            set { SetProperty(ref _lastContainerHis, value); }
         }
 
         /// <summary>
         /// Container number of the last search; a different number in the box resets paging state.
         /// </summary>
-        private string _containerTemp = "";
-        public string containerTemp
+        private string _lastContainerNumber = "";
+        public string lastContainerNumber
         {
-            get { return _containerTemp; }
-            set { SetProperty(ref _containerTemp, value); }
+            get { return _lastContainerNumber; }
+            set { SetProperty(ref _lastContainerNumber, value); }
         }
 
         private string _containerPointer = "L";
@@ -121,9 +121,9 @@ namespace VelriVan.ViewModels
         {
             try
             {
-                if (containerHis == containerTempHis)
+                if (containerHis == lastContainerHis)
                 {
-                    containerHis = containerTempHis;
+                    containerHis = lastContainerHis;
                 }
                 else
                 {
@@ -189,14 +189,14 @@ namespace VelriVan.ViewModels
             {
                 // Only compared once a container has been searched, so the first search keeps any
                 // index set beforehand.
-                if (containerTemp.Trim() != "")
+                if (lastContainerNumber.Trim() != "")
                 {
-                    if (containerTemp != containerNumber)
+                    if (lastContainerNumber != containerNumber)
                     {
                         containerPointer = "L";
                         containerHis = "0";
-                        containerTempHis = "";
-                        containerTemp = "";
+                        lastContainerHis = "";
+                        lastContainerNumber = "";
                         withNext = false;
                         withPrev = false;
                         isShown = true;
@@ -245,9 +245,9 @@ namespace VelriVan.ViewModels
                         // reached. Example: bound "3", index "1" shows both.
                         if (containerHis == "0")
                         {
-                            if (containerTempHis.Trim() != "")
+                            if (lastContainerHis.Trim() != "")
                             {
-                                if (containerTempHis.Trim() != "0")
+                                if (lastContainerHis.Trim() != "0")
                                 {
                                     withNext = true;
                                 }
@@ -264,9 +264,9 @@ namespace VelriVan.ViewModels
                         }
                         else
                         {
-                            if (containerTempHis.Trim() != "")
+                            if (lastContainerHis.Trim() != "")
                             {
-                                if (containerTempHis.Trim() == containerHis)
+                                if (lastContainerHis.Trim() == containerHis)
                                 {
                                     withNext = false;
                                 }
@@ -283,13 +283,13 @@ namespace VelriVan.ViewModels
                         }
                         // Set on the first result only, so the bound stays the index the first search
                         // returned.
-                        if (containerTempHis.Trim() == "")
-                            containerTempHis = containerHis;
+                        if (lastContainerHis.Trim() == "")
+                            lastContainerHis = containerHis;
                     }
                 }
 
-                if (containerTemp.Trim() == "")
-                    containerTemp = containerNumber;
+                if (lastContainerNumber.Trim() == "")
+                    lastContainerNumber = containerNumber;
 
                 if (containerRecords.FirstOrDefault(x => x.ColumnValue == "Transport Remarks") != null)
                 {

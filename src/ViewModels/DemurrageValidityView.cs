@@ -22,7 +22,7 @@ namespace VelriVan.ViewModels
         /// Resolved on every access: a registered dependency service wins, otherwise a new service
         /// instance is created each time.
         /// </summary>
-        public IDemurrageValidity<ContainerRecord> containerInquiry => DependencyService.Get<IDemurrageValidity<ContainerRecord>>() ?? new DemurrageValidityService();
+        public IDemurrageValidity<ContainerRecord> demurrageValidityService => DependencyService.Get<IDemurrageValidity<ContainerRecord>>() ?? new DemurrageValidityService();
 
         public ObservableCollection<ContainerRecord> containerRecords
         {
@@ -94,7 +94,7 @@ namespace VelriVan.ViewModels
 
                 await Task.Run(async () =>
                 {
-                    var items = await containerInquiry.GetSearchItemsAsync(containerRecordParams);
+                    var items = await demurrageValidityService.GetSearchItemsAsync(containerRecordParams);
                     // The collection is replaced from a background thread rather than filled in
                     // place, so the setter raises one change notification for the whole list.
                     containerRecords = new ObservableCollection<ContainerRecord>(items);
@@ -166,7 +166,7 @@ namespace VelriVan.ViewModels
                     // whatever the server returns after the change.
                     await Task.Run(async () =>
                     {
-                        var items = await containerInquiry.UpdateItemsAsync(demurrageValidity);
+                        var items = await demurrageValidityService.UpdateItemsAsync(demurrageValidity);
                         containerRecords = new ObservableCollection<ContainerRecord>(items);
 
                         if (containerRecords != null)

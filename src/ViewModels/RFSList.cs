@@ -295,40 +295,39 @@ namespace VelriVan.ViewModels
                 }
                 // Inputs such as "", "2.5" and "abc" fail to parse. "0" and "-3" parse but are
                 // rejected by the next check.
-                if (!(Int32.TryParse(Qty, out int outResult)))
+                if (!(Int32.TryParse(Qty, out int quantity)))
                 {
                     ShowAlert("Quantity not a valid value!", "Add Service Request");
                     IsBusy = false;
                     return;
                 }
 
-                if (!(outResult > 0))
+                if (!(quantity > 0))
                 {
                     ShowAlert("Quantity not a valid value!", "Add Service Request");
                     IsBusy = false;
                     return;
                 }
 
-                var userNameStored = await SecureStorage.GetAsync("UserName");
-                var userName = userNameStored;
+                var userName = await SecureStorage.GetAsync("UserName");
                 Device.BeginInvokeOnMainThread(() =>
                 {
                     UserDialogs.Instance.ShowLoading("Adding service to list ..", MaskType.Black);
                 });
                 await Task.Run(() =>
                 {
-                    var s = new RFSDetails();
-                    s.createBy = userName;
+                    var rfsDetail = new RFSDetails();
+                    rfsDetail.createBy = userName;
                     // Line numbers are one-based and follow the current count. With 3 items
                     // listed, the new line is "4". After a clear, numbering starts again at "1".
-                    s.lineNumber = (rfsDetails.Count() + 1).ToString();
+                    rfsDetail.lineNumber = (rfsDetails.Count() + 1).ToString();
                     // The raw Qty text is stored rather than the parsed value, so " 5" keeps its
                     // space.
-                    s.quantityVolume = Qty;
-                    s.rfsNumber = "";
-                    s.serviceCode = serviceCode;
-                    s.serviceDescription = serviceDescription;
-                    Device.BeginInvokeOnMainThread(() => rfsDetails.Add(s));
+                    rfsDetail.quantityVolume = Qty;
+                    rfsDetail.rfsNumber = "";
+                    rfsDetail.serviceCode = serviceCode;
+                    rfsDetail.serviceDescription = serviceDescription;
+                    Device.BeginInvokeOnMainThread(() => rfsDetails.Add(rfsDetail));
                 }).ContinueWith((result) =>
                 {
                     Device.BeginInvokeOnMainThread(() =>

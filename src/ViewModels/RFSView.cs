@@ -23,7 +23,7 @@ namespace VelriVan.ViewModels
         /// Resolved on every access; when no implementation is registered with DependencyService, a
         /// new RFSService is created each time.
         /// </summary>
-        public VelriVan.Services.Interface.IRFSService<RFSHeader> rfsService => DependencyService.Get<VelriVan.Services.Interface.IRFSService<RFSHeader>>() ?? new RFSService();
+        public IRFSService<RFSHeader> rfsService => DependencyService.Get<IRFSService<RFSHeader>>() ?? new RFSService();
 
         private RFSHeader _rfsHeader = new RFSHeader();
 
@@ -255,13 +255,13 @@ namespace VelriVan.ViewModels
                 Xamarin.Forms.Application.Current.Properties["CustomerName"] = customerName;
 
                 var customerList = new Views.Operations.RFSCustomerList();
-                customerList.CallbackEvent += (sender1, e1) =>
+                customerList.CallbackEvent += (sender, e) =>
                 {
-                    if (e1 != null)
+                    if (e != null)
                     {
                         // The callback's argument carries the customer code; a null argument
                         // leaves both code and name unchanged.
-                        customerCode = e1.ToString();
+                        customerCode = e.ToString();
                         rfsHeader.customerCode = customerCode;
                         customerName = Xamarin.Forms.Application.Current.Properties["CustomerName"] as string;
                     }

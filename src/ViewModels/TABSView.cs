@@ -23,7 +23,7 @@ namespace VelriVan.ViewModels
         /// Resolved on each access; falls back to a new TABSInquiryService when nothing is
         /// registered.
         /// </summary>
-        public VelriVan.Services.Interface.ITABSInquiry<TABSTransactions> tabsInquiry => DependencyService.Get<ITABSInquiry<TABSTransactions>>() ?? new TABSInquiryService();        
+        public ITABSInquiry<TABSTransactions> tabsInquiry => DependencyService.Get<ITABSInquiry<TABSTransactions>>() ?? new TABSInquiryService();        
         private ObservableCollection<TABSTransactions> _tabsTransactions = new ObservableCollection<TABSTransactions>();
         private ObservableCollection<TABSBalance> _tabsBalances = new ObservableCollection<TABSBalance>();
         private decimal _totalBalance = 0;

@@ -15,11 +15,11 @@ namespace VelriVan.ViewModels
     /// </summary>
     public class TabsInquiryScreenView : BaseView
     {
-        public ObservableCollection<PRIRETIAMenu> renreMexs { get; set; }
+        public ObservableCollection<PRIRETIAMenu> prireTiaMenus { get; set; }
 
         public TabsInquiryScreenView()
         {
-            renreMexs = new ObservableCollection<PRIRETIAMenu>
+            prireTiaMenus = new ObservableCollection<PRIRETIAMenu>
             {
                 new PRIRETIAMenu {menuTitle = "TABS Transactions", menuDescription = "Search TABS transactions.", menuIcon = "transaction"},
                 new PRIRETIAMenu {menuTitle = "TABS Current Balance", menuDescription = "TABS remaining balance per credit memo.", menuIcon = "currentbalance"},

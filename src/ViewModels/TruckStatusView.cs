@@ -23,7 +23,7 @@ namespace VelriVan.ViewModels
         /// Resolved on each access; falls back to a new TruckStatusService when nothing is
         /// registered.
         /// </summary>
-        public VelriVan.Services.Interface.ITruckStatus<ContainerRecord> truckStatus => DependencyService.Get<ITruckStatus<ContainerRecord>>() ?? new TruckStatusService();        
+        public ITruckStatus<ContainerRecord> truckStatus => DependencyService.Get<ITruckStatus<ContainerRecord>>() ?? new TruckStatusService();        
         private ObservableCollection<ContainerRecord> _containerRecords = new ObservableCollection<ContainerRecord>();
 
         public ObservableCollection<ContainerRecord> containerRecords

@@ -22,7 +22,7 @@ namespace VelriVan.ViewModels
         /// Resolved on each access; falls back to a new VesselInquiryService when nothing is
         /// registered.
         /// </summary>
-        public VelriVan.Services.Interface.IVesselInquiry<VesselHeader> vesselInquiry => DependencyService.Get<IVesselInquiry<VesselHeader>>() ?? new VesselInquiryService();
+        public IVesselInquiry<VesselHeader> vesselInquiry => DependencyService.Get<IVesselInquiry<VesselHeader>>() ?? new VesselInquiryService();
 
         private ObservableCollection<VesselHeader> _vesselHeaders = new ObservableCollection<VesselHeader>();
 
