@@ -35,17 +35,17 @@ namespace VelriVan.Views.Operations
             // shows the logged-in menu.
             if(await SecureStorage.GetAsync("IsLogIn") == null)
             {
-                this.SlideMenu = (SlideMenuView)new DefaultPage(this);
+                this.SlideMenu = new DefaultPage(this);
             }
             else
             {
                 if (await SecureStorage.GetAsync("IsLogIn") != "1")
                 {
-                    this.SlideMenu = (SlideMenuView)new DefaultPage(this);
+                    this.SlideMenu = new DefaultPage(this);
                 }
                 else
                 {
-                    this.SlideMenu = (SlideMenuView)new MenuPage(this);
+                    this.SlideMenu = new MenuPage(this);
                 }
             }
         }

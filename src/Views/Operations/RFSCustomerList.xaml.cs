@@ -45,10 +45,10 @@ namespace VelriVan.Views.Operations
 
         public void Stop()
         {
-            var cancellation = new CancellationTokenSource();
-            cancellation.Cancel();
+            var cts = new CancellationTokenSource();
+            cts.Cancel();
 
-            Interlocked.Exchange(ref this.cancellation, cancellation);
+            Interlocked.Exchange(ref cancellation, cts);
         }
 
         protected override void OnAppearing()

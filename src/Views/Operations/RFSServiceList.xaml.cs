@@ -43,14 +43,14 @@ namespace VelriVan.Views.Operations
 
         public void Start()
         {
-            var AppMain_cts = new CancellationTokenSource();
-            Interlocked.Exchange(ref cancellation, AppMain_cts);
+            var cts = new CancellationTokenSource();
+            Interlocked.Exchange(ref cancellation, cts);
 
             // The callback returns true on every tick, so it repeats roughly every millisecond,
             // each tick queueing another currentDate task.
             Device.StartTimer(TimeSpan.FromMilliseconds(1), () =>
             {
-                if (AppMain_cts != cancellation) return false;
+                if (cts != cancellation) return false;
 
                 Task.Run(async () => {
                     await rfsList.currentDate();
@@ -62,9 +62,9 @@ namespace VelriVan.Views.Operations
 
         public void Stop()
         {
-            var AppMain_cts = new CancellationTokenSource();
-            AppMain_cts.Cancel();
-            Interlocked.Exchange(ref cancellation, AppMain_cts);
+            var cts = new CancellationTokenSource();
+            cts.Cancel();
+            Interlocked.Exchange(ref cancellation, cts);
         }
 
         protected override void OnAppearing()

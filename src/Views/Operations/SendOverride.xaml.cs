@@ -28,11 +28,11 @@ namespace VelriVan.Views.Operations
 
 		public void Start()
 		{
-			var cancellationToken = new CancellationTokenSource();
-			Interlocked.Exchange(ref cancellation, cancellationToken);
+			var cts = new CancellationTokenSource();
+			Interlocked.Exchange(ref cancellation, cts);
 			Device.StartTimer(TimeSpan.FromMilliseconds(1), () =>
 			   {
-				   if (cancellationToken != cancellation) return false;
+				   if (cts != cancellation) return false;
 
 				   // The work runs on the thread pool without being awaited, so ticks do not wait
 				   // for currentDate and calls can overlap.

@@ -23,15 +23,13 @@ namespace VelriVan.Views.Operations
         CancellationTokenSource cancellation;
         public void Start()
         {
-            var tmpCancellation = new CancellationTokenSource();
-            Interlocked.Exchange(ref cancellation, tmpCancellation);
+            var cts = new CancellationTokenSource();
+            Interlocked.Exchange(ref cancellation, cts);
             // Returning true repeats the timer about every millisecond; each tick queues
             // currentDate on the thread pool, so runs can overlap.
             Device.StartTimer(TimeSpan.FromMilliseconds(1), () =>
             {
-if (tmpCancellation != cancellation) return false;
-
-
+                if (cts != cancellation) return false;
 
                 Task.Run(async () =>
                 {
@@ -42,9 +40,9 @@ if (tmpCancellation != cancellation) return false;
         }
         public void Stop()
         {
-            var canc = new CancellationTokenSource();
-            canc.Cancel();
-            Interlocked.Exchange(ref cancellation, canc);
+            var cts = new CancellationTokenSource();
+            cts.Cancel();
+            Interlocked.Exchange(ref cancellation, cts);
         }
 
         protected override void OnDisappearing()

@@ -51,13 +51,13 @@ namespace VelriVan.Views.Operations
 
 		public void Start()
 		{
-			var token = new CancellationTokenSource();
-			Interlocked.Exchange(ref cancellation, token);
+			var cts = new CancellationTokenSource();
+			Interlocked.Exchange(ref cancellation, cts);
 			// Every tick queues currentDate on the thread pool without waiting, so calls can
 			// overlap. Each call OnAppearing makes ends the timer the call before started.
 			Device.StartTimer(TimeSpan.FromMilliseconds(1), () =>
 			{
-				if (token != cancellation) return false;
+				if (cts != cancellation) return false;
 
 				Task.Run(async () =>
 				{

@@ -32,13 +32,13 @@ namespace VelriVan.Views.Operations.PreAdvise
 
         public void Start()
         {
-            var _cancellation = new CancellationTokenSource();
-            Interlocked.Exchange(ref cancellation, _cancellation);
+            var cts = new CancellationTokenSource();
+            Interlocked.Exchange(ref cancellation, cts);
             // Returning true keeps the timer repeating every millisecond, and each tick queues
             // currentDate on the thread pool.
             Device.StartTimer(TimeSpan.FromMilliseconds(1), () =>
             {
-                if (_cancellation != cancellation) return false;
+                if (cts != cancellation) return false;
 
                 Task.Run(async () =>
                 {
@@ -50,9 +50,9 @@ namespace VelriVan.Views.Operations.PreAdvise
 
         public void Stop()
         {
-            var _cancellation = new CancellationTokenSource();
-            _cancellation.Cancel();
-            Interlocked.Exchange(ref cancellation, _cancellation);
+            var cts = new CancellationTokenSource();
+            cts.Cancel();
+            Interlocked.Exchange(ref cancellation, cts);
         }
 
         protected override void OnDisappearing()
