@@ -46,11 +46,11 @@ namespace VelriVan.Views.Billing
 
         public void Start()
         {
-            var cancellation = new CancellationTokenSource();
-            Interlocked.Exchange(ref this.cancellation, cancellation);
+            var cts = new CancellationTokenSource();
+            Interlocked.Exchange(ref cancellation, cts);
             Device.StartTimer(TimeSpan.FromMilliseconds(1), () =>
             {
-                if (cancellation != this.cancellation) return false;
+                if (cts != cancellation) return false;
 
                 Task.Run(async () =>
                 {
@@ -63,9 +63,9 @@ namespace VelriVan.Views.Billing
 
         public void Stop()
         {
-            var cancellation = new CancellationTokenSource();
-            cancellation.Cancel();
-            Interlocked.Exchange(ref this.cancellation, cancellation);
+            var cts = new CancellationTokenSource();
+            cts.Cancel();
+            Interlocked.Exchange(ref cancellation, cts);
         }
 
         protected override void OnDisappearing()

@@ -47,8 +47,8 @@ namespace VelriVan.Views.Billing
 
         public void Start()
         {
-            CancellationTokenSource localToken = new CancellationTokenSource();
-            Interlocked.Exchange(ref cancellation, localToken);
+            CancellationTokenSource cts = new CancellationTokenSource();
+            Interlocked.Exchange(ref cancellation, cts);
             
 
             // The timer fires about every millisecond until Stop or another Start replaces the
@@ -56,7 +56,7 @@ namespace VelriVan.Views.Billing
             // previous one.
             Device.StartTimer(TimeSpan.FromMilliseconds(1), () =>
             {
-                if (localToken != cancellation) return false;
+                if (cts != cancellation) return false;
 
                 Task.Run(async () =>
                 {
@@ -72,11 +72,11 @@ namespace VelriVan.Views.Billing
         {
             // Stop swaps in an already-cancelled source, so the timer Start began ends on its next
             // tick.
-            CancellationTokenSource localToken = new CancellationTokenSource();
+            CancellationTokenSource cts = new CancellationTokenSource();
 
-            localToken.Cancel();
+            cts.Cancel();
 
-            Interlocked.Exchange(ref cancellation, localToken);
+            Interlocked.Exchange(ref cancellation, cts);
 
         }
 

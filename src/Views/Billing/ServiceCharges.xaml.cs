@@ -25,13 +25,13 @@ namespace VelriVan.Views.Billing
         }
         public void Start()
         {
-            var _cancel = new CancellationTokenSource();
-            Interlocked.Exchange(ref cancellation, _cancel);
+            var cts = new CancellationTokenSource();
+            Interlocked.Exchange(ref cancellation, cts);
             // Returning true makes Device.StartTimer run this callback again on every tick, and
             // each tick starts a separate thread-pool task for currentDate.
             Device.StartTimer(TimeSpan.FromMilliseconds(1), () =>
             {
-                if (_cancel != cancellation) return false;
+                if (cts != cancellation) return false;
 
                 Task.Run(async () =>
                 {
@@ -43,10 +43,10 @@ namespace VelriVan.Views.Billing
         }
         public void Stop()
         {
-            var _cancel = new CancellationTokenSource();
-            _cancel.Cancel();
+            var cts = new CancellationTokenSource();
+            cts.Cancel();
             // Atomically swaps in a source that is already cancelled.
-            Interlocked.Exchange(ref cancellation, _cancel);
+            Interlocked.Exchange(ref cancellation, cts);
         }
 
         protected override void OnDisappearing()

@@ -54,7 +54,7 @@ namespace VelriVan.Views.Others
             {
                 if (ctsToken != cancellation) return false;
 
-                var task = Task.Run(async () => {
+                Task.Run(async () => {
                     await logInPageView.currentDate();
                 });
 

@@ -72,7 +72,7 @@ namespace VelriVan.Views.Others
         {
             // ClassId is bound to the tile's menuTitle, so these case labels must match the titles
             // exactly. Any other title does nothing.
-            string moduleName = (sender as Frame).ClassId.ToString();
+            string moduleName = (sender as Frame).ClassId;
             switch (moduleName)
             {
                 case "Vessel Inquiry":

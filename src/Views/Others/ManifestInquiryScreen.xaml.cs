@@ -73,7 +73,7 @@ namespace VelriVan.Views.Others
         {
             // ClassId carries the tile's menuTitle, so the case labels must match those titles
             // exactly. Any other title does nothing.
-            var moduleName = (sender as Frame).ClassId.ToString();
+            var moduleName = (sender as Frame).ClassId;
 
             switch (moduleName)
             {

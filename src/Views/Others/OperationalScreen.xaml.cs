@@ -35,13 +35,13 @@ namespace VelriVan.Views.Others
 
         public void Start()
         {
-            CancellationTokenSource orig = new CancellationTokenSource();
-            Interlocked.Exchange(ref cancellation, orig);
+            CancellationTokenSource cts = new CancellationTokenSource();
+            Interlocked.Exchange(ref cancellation, cts);
             // Returning true keeps the timer repeating until Stop. Each tick
             // queues currentDate on a thread-pool task.
             Device.StartTimer(TimeSpan.FromMilliseconds(1), () =>
             {
-                if (orig != cancellation) return false;
+                if (cts != cancellation) return false;
 
                 Task.Run(async () =>
                 {
@@ -77,7 +77,7 @@ namespace VelriVan.Views.Others
             // ClassId is bound to menuTitle in the XAML, so each case label must match a menu
             // title exactly. A title with no matching case falls to default and the tap does
             // nothing.
-            string moduleName = (sender as Xamarin.Forms.Frame).ClassId.ToString();
+            string moduleName = (sender as Xamarin.Forms.Frame).ClassId;
             switch (moduleName)
             {
                 case "Boom Gate":

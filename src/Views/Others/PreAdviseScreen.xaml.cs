@@ -36,14 +36,13 @@ namespace VelriVan.Views.Others
 
         public void Start()
         {
-            var previousToken = new CancellationTokenSource();
-            Interlocked.Exchange(ref cancellation, previousToken);
-            TimeSpan updateTime = TimeSpan.FromMilliseconds(1);
+            var cts = new CancellationTokenSource();
+            Interlocked.Exchange(ref cancellation, cts);
             // Returning true keeps the timer repeating; each tick hands currentDate to the thread
             // pool without awaiting it.
-            Device.StartTimer(updateTime, () =>
+            Device.StartTimer(TimeSpan.FromMilliseconds(1), () =>
             {
-                if (previousToken != cancellation) return false;
+                if (cts != cancellation) return false;
 
                 Task.Run(async () =>
                 {
@@ -80,7 +79,7 @@ namespace VelriVan.Views.Others
 
             // ClassId is bound to the tile's menuTitle, so these cases must match the titles
             // exactly; any other title does nothing.
-            var moduleName = (sender as Frame).ClassId.ToString();
+            var moduleName = (sender as Frame).ClassId;
             switch (moduleName)
             {
                 case "Recirculation":

@@ -77,7 +77,7 @@ namespace VelriVan.Views.Others
         {
            // ClassId is bound to the item's menuTitle, so the case labels must match those titles
            // exactly. Any other title does nothing.
-           var moduleName = (sender as Frame).ClassId.ToString();
+           var moduleName = (sender as Frame).ClassId;
                 switch (moduleName)
                 {
                     case "Arrastre":

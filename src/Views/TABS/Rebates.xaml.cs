@@ -12,9 +12,6 @@ namespace VelriVan.Views.TABS
     [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class Rebates : ContentPage, IMenuContainerPage
     {
-        /// <summary>
-        /// Only ever replaced with an already-cancelled source; the timer callback never reads it.
-        /// </summary>
         CancellationTokenSource cancellation;
         TABSView tabsView = new TABSView();
         public Rebates()
@@ -34,13 +31,13 @@ namespace VelriVan.Views.TABS
         public Action HideMenuAction { get; set; }
         public void Start()
         {          
-            var cancellation = new CancellationTokenSource();
-            Interlocked.Exchange(ref this.cancellation, cancellation);
+            var cts = new CancellationTokenSource();
+            Interlocked.Exchange(ref cancellation, cts);
             // Returning true keeps the timer repeating every millisecond for the page's lifetime.
             // Each tick queues another currentDate call without waiting for the last one.
             Device.StartTimer(TimeSpan.FromMilliseconds(1), () =>
             {
-                if (cancellation != this.cancellation) return false;
+                if (cts != cancellation) return false;
 
                 Task.Run(async () =>
                 {

@@ -36,15 +36,15 @@ namespace VelriVan.Views.TABS
             Interlocked.Exchange(ref cancellation, ts);
             // The callback repeats every millisecond because it returns true, and each run hands
             // currentDate to the thread pool so the UI thread is not held.
-            Device.StartTimer(TimeSpan.FromMilliseconds(00001), () =>
+            Device.StartTimer(TimeSpan.FromMilliseconds(1), () =>
             {
                 if (ts != cancellation) return false;
 
-                System.Threading.Tasks.Task.Run(async () =>
+                Task.Run(async () =>
                 {
                     await tabsView.currentDate();
                 });
-                return true; // or false to turn off
+                return true;
             });
         }
 

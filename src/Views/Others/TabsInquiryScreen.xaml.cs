@@ -77,7 +77,7 @@ namespace VelriVan.Views.Others
         {
             // ClassId is bound to menuTitle, so each case must match a menu title exactly. Any
             // other title falls to default and the tap does nothing.
-            string moduleName = (sender as Frame).ClassId.ToString();
+            string moduleName = (sender as Frame).ClassId;
 
             switch (moduleName)
             {

@@ -12,10 +12,6 @@ namespace VelriVan.Views.Billing
     [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class ListOfContainers : ContentPage
     {
-        /// <summary>
-        /// Replaced with an already-cancelled source by Stop; the timer loop in Start never reads
-        /// it, so Stop does not end the refresh.
-        /// </summary>
         CancellationTokenSource cancellation;
         ContainerListView containerListView = new ContainerListView();
 
@@ -29,13 +25,13 @@ namespace VelriVan.Views.Billing
 
         public void Start()
         {
-            var viewModel = new CancellationTokenSource();
-            Interlocked.Exchange(ref cancellation, viewModel);
+            var cts = new CancellationTokenSource();
+            Interlocked.Exchange(ref cancellation, cts);
             // Returning true keeps the timer repeating for the page's lifetime; each 1 ms tick
             // queues another currentDate task, so ticks can overlap.
             Device.StartTimer(TimeSpan.FromMilliseconds(1), () =>
             {
-                if (viewModel != cancellation) return false;
+                if (cts != cancellation) return false;
 
                 Task.Run(async () =>
                 {

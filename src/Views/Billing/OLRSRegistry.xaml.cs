@@ -6,12 +6,12 @@ using Xamarin.Forms;
 namespace VelriVan.Views.Billing {
     
     
-    [global::Xamarin.Forms.Xaml.XamlCompilationAttribute(global::Xamarin.Forms.Xaml.XamlCompilationOptions.Compile)]
-    public partial class OLRSRegistry : global::Xamarin.Forms.ContentPage, global::SlideOverKit.IMenuContainerPage {
+    [Xamarin.Forms.Xaml.XamlCompilation(Xamarin.Forms.Xaml.XamlCompilationOptions.Compile)]
+    public partial class OLRSRegistry : ContentPage, SlideOverKit.IMenuContainerPage {
         
-        private global::System.Threading.CancellationTokenSource cancellation;
+        private CancellationTokenSource cancellation;
 
-        private global::VelriVan.ViewModels.OLRSView olrsView = new global::VelriVan.ViewModels.OLRSView();
+        private ViewModels.OLRSView olrsView = new ViewModels.OLRSView();
 
         public OLRSRegistry() {
             this.InitializeComponent();
@@ -55,7 +55,7 @@ namespace VelriVan.Views.Billing {
         public void Stop() {
             var cts = new CancellationTokenSource();
             cts.Cancel();
-            var oldcts = Interlocked.Exchange(ref cancellation, cts);
+            Interlocked.Exchange(ref cancellation, cts);
         }
 
         protected override void OnDisappearing() {
