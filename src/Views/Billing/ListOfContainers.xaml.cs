@@ -27,8 +27,8 @@ namespace VelriVan.Views.Billing
         {
             var cts = new CancellationTokenSource();
             Interlocked.Exchange(ref cancellation, cts);
-            // Returning true keeps the timer repeating for the page's lifetime; each 1 ms tick
-            // queues another currentDate task, so ticks can overlap.
+            // Returning true keeps the timer repeating until Stop or another Start replaces the
+            // source; each 1 ms tick queues another currentDate task, so ticks can overlap.
             Device.StartTimer(TimeSpan.FromMilliseconds(1), () =>
             {
                 if (cts != cancellation) return false;
@@ -54,10 +54,6 @@ namespace VelriVan.Views.Billing
             Stop();
         }
 
-        /// <summary>
-        /// Start runs on every appearance, so returning to this page adds another timer alongside
-        /// any earlier ones.
-        /// </summary>
         protected override void OnAppearing()
         {
             base.OnAppearing();

@@ -56,8 +56,8 @@ namespace VelriVan.Views.Operations
         {
             CancellationTokenSource ct = new CancellationTokenSource();
             Interlocked.Exchange(ref cancellation, ct);
-            // The callback returns true, so the timer fires every millisecond while the page
-            // lives; each tick queues another currentDate call on a background thread.
+            // The callback returns true, so the timer fires every millisecond until Stop; each tick
+            // queues another currentDate call on a background thread.
             Device.StartTimer(TimeSpan.FromMilliseconds(1), () =>
             {
                 if (ct != cancellation) return false;

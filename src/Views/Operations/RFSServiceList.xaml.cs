@@ -12,10 +12,6 @@ namespace VelriVan.Views.Operations
     [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class RFSServiceList : ContentPage
     {
-        /// <summary>
-        /// Stop swaps in an already-cancelled source here, but Start only copies it into a local
-        /// and never checks it, so the clock timer keeps running.
-        /// </summary>
         CancellationTokenSource cancellation;
 
         public event EventHandler<object> CallbackEvent;

@@ -53,8 +53,8 @@ namespace VelriVan.Views.Operations
         {
             var ct = new CancellationTokenSource();
             Interlocked.Exchange(ref cancellation, ct);
-            // Returning true keeps the timer repeating for the page's lifetime. Each tick
-            // refreshes the date through the view model on a worker thread.
+            // Returning true keeps the timer repeating until Stop. Each tick refreshes the date
+            // through the view model on a worker thread.
             Device.StartTimer(TimeSpan.FromMilliseconds(1), () =>
             {
                 if (ct != cancellation) return false;

@@ -16,10 +16,6 @@ namespace VelriVan.Views.TABS
     [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class CurrentBalance : ContentPage, IMenuContainerPage
     {
-        /// <summary>
-        /// Stop replaces this source with one already cancelled; nothing here reads its token, so
-        /// the clock keeps running after Stop.
-        /// </summary>
         private CancellationTokenSource cancellation;
         private TABSView tabsView = new TABSView();
         public CurrentBalance()

@@ -33,7 +33,7 @@ namespace VelriVan.Views.TABS
         {          
             var cts = new CancellationTokenSource();
             Interlocked.Exchange(ref cancellation, cts);
-            // Returning true keeps the timer repeating every millisecond for the page's lifetime.
+            // Returning true keeps the timer repeating every millisecond until Stop.
             // Each tick queues another currentDate call without waiting for the last one.
             Device.StartTimer(TimeSpan.FromMilliseconds(1), () =>
             {
